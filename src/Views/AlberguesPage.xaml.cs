@@ -1,0 +1,143 @@
+using System;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using ZenlaDor.Models;
+using ZenlaDor.Services;
+using ZenlaDor.ViewModels;
+using Xamarin.Forms;
+using ZenlaDor.Helpers;
+
+namespace ZenlaDor.Views
+{
+    public partial class AlberguesPage : ContentPage
+    {
+        MiratixApiClient miratixApiClient;
+        AlberguesPageViewModel alberguesPageViewModel;
+        ProvinceModel DataProvince;
+
+        int maxPageShow;
+		public AlberguesPage()
+        {
+            maxPageShow = 100;
+            InitializeComponent();
+            miratixApiClient = new MiratixApiClient();
+            BindingContext = alberguesPageViewModel = new AlberguesPageViewModel(this);
+           
+        }
+
+        void ListView_OnItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            // Clearing the selection lets the same row be tapped again. Opening details is handled
+            // by the ItemTapped command, not by selection.
+            ListViewHome.SelectedItem = null;
+        }
+
+        protected async override void OnAppearing()
+        {
+            try
+            {
+                var listProvinces = await miratixApiClient.GetProvinces();
+
+                if (listProvinces == null || listProvinces.Count == 0)
+                {
+                    // A single placeholder entry keeps the picker from being empty.
+                    PickerProvice.Items.Add("no hay data");
+                    return;
+                }
+
+
+                foreach (var item in listProvinces)
+                {
+                    PickerProvice.Items.Add(item.Name);
+                    // The user's province name is recorded while the picker fills, by matching its
+                    // id.
+                    if (item.Id ==  AppCommonData.id_province_user)
+                    {
+                        AppCommonData.PrivinceNameUserLog = item.Name;
+                    }
+                }
+
+            }
+            catch (Exception)
+            {
+            }
+           
+
+        }
+
+        async void ListView_OnItemAppearing(object sender, ItemVisibilityEventArgs e)
+        {
+            var itemsSource = ListViewHome.ItemsSource as System.Collections.IList;
+            // When the items source is not an IList, the index falls back to 0.
+            int itemIndex = itemsSource != null ? itemsSource.IndexOf(e.Item) : 0;
+            int lastItemIndex = 0;
+
+            if (itemsSource != null)
+            {
+                lastItemIndex = Math.Max(itemsSource.Count - 1, 0);
+            }
+
+
+             // Prefetch once the visible item is within 10 of the end. For example, with 30 items
+             // the last index is 29, so showing item 19 starts loading the next page.
+             if (itemIndex + 10 >= lastItemIndex)
+            {
+                alberguesPageViewModel.IsLoadingIncrementally = true;
+
+                var nextData =  await miratixApiClient.GetSafe_locations(alberguesPageViewModel.NextPage);
+
+                var dataContent = await nextData.Content.ReadAsStringAsync();
+
+                var data2 = JsonConvert.DeserializeObject<List<AlberguesModel>>(dataContent);
+
+                if (alberguesPageViewModel.IsLoadingIncrementally)
+                {
+                    foreach (var item in data2)
+                    {
+                        alberguesPageViewModel.AlberguesItems.Add(item);
+                    }
+
+                    var data3 = Akavache.BlobCache.LocalMachine;
+
+
+
+
+                    alberguesPageViewModel.IsLoadingIncrementally = false;
+
+                   var headerlK = nextData.Headers.GetValues("Link").ElementAt(0);
+
+
+                   // The Link header holds comma-separated entries. With the angle-bracket openers
+                   // removed, each entry starts with its URL.
+                   var arr = headerlK.Replace("<", "").Split(',');
+
+                    foreach (var item in arr)
+                    {
+
+                        if (item.Contains("rel=\"next\""))
+                        {
+
+                           // Dropping the last 10 characters of the entry marked rel="next" leaves
+                           // the text used as the next page address.
+                           var nextPage = item.Substring(0, item.Length - 10);
+
+                            alberguesPageViewModel.NextPage = nextPage;
+
+
+                        }
+                    }
+
+
+
+                }
+                // Clearing the flag hides the footer spinner.
+                alberguesPageViewModel.IsLoadingIncrementally = false;
+
+                
+            }
+
+        }
+    }
+}
