@@ -337,7 +337,7 @@ namespace ZenlaDor
                 //Redirigimos a la principal
 
                 this.MainPage = new MasterPage();
-                await Master.Detail.Navigation.PushAsync(new AlertDetailPage(Convert.ToInt32(notificationIdAviso)));
+                await Master.Detail.Navigation.PushAsync(new NoticeDetail(Convert.ToInt32(notificationIdAviso)));
 
 
 

@@ -17,7 +17,8 @@ namespace ZenlaDor.Services
 	public class MiratixApiClient : IMiratixApiClient
 	{
 		#region Constants
-		private const string URL_MIRATIX_API = "http://203.0.113.10:3000";
+		private static string URL_MIRATIX_API => AppCommonData.UrlMiratixApi;
+		private static readonly RefitSettings refitSettings = new RefitSettings(new NewtonsoftJsonContentSerializer());
 		#endregion
 
 		#region Instances
@@ -32,7 +33,7 @@ namespace ZenlaDor.Services
 			List<ProvinceModel> listFinal = new List<ProvinceModel>();
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 				if (dynam.Contains("ProvinceList"))
 				{
 					listFinal = await BlobCache.LocalMachine.GetObject<List<ProvinceModel>>("ProvinceList");
@@ -58,7 +59,7 @@ namespace ZenlaDor.Services
 		{
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 				return apiInterface.GetSafeLocations(authorization);
 				
 			}
@@ -74,7 +75,7 @@ namespace ZenlaDor.Services
 			string authorization = string.Empty;
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 
 				return await apiInterface.GetLastFiveAlerts();
 
@@ -92,7 +93,7 @@ namespace ZenlaDor.Services
 			
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 				return await apiInterface.GetLastFiveEvents();
 			}
 			catch (Exception ex)
@@ -106,7 +107,7 @@ namespace ZenlaDor.Services
 		{
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 
                 return await apiInterface.GetSafeLocation( id);
 
@@ -158,7 +159,7 @@ namespace ZenlaDor.Services
 		// Obtiene Alertas
 		public async Task<ObservableCollection<AlertModel>> GetAlerts (string authorization_Token)
 		{
-			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 			return await apiInterface.GetAlerts(authorization_Token);
 
 		}
@@ -167,7 +168,7 @@ namespace ZenlaDor.Services
 		{
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 				return await apiInterface.GetWeatherByProvince(idProvince);
 			}
 			catch (Exception ex)
@@ -184,7 +185,7 @@ namespace ZenlaDor.Services
 		{
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 			return await apiInterface.GetUser(auto_token, idUser);
 			}
 			catch(Exception ex)
@@ -198,7 +199,7 @@ namespace ZenlaDor.Services
 		{
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 				return await apiInterface.GetLastAlert();
 			}
 			catch (Exception ex)
@@ -211,7 +212,7 @@ namespace ZenlaDor.Services
 		{
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 				return await apiInterface.GetLastEvents();
 			}
 			catch (Exception ex)
@@ -224,7 +225,7 @@ namespace ZenlaDor.Services
 		{
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 				
 				return await apiInterface.GetRecommendations();
 			}
@@ -238,7 +239,7 @@ namespace ZenlaDor.Services
 		{
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 				return await apiInterface.GetTips();
 			}
 			catch (Exception ex)
@@ -252,7 +253,7 @@ namespace ZenlaDor.Services
 		{ 
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 
                 return await apiInterface.GetTip(authorization,idTip);
             }
@@ -266,7 +267,7 @@ namespace ZenlaDor.Services
 		{
 			try
 			{
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 
                 return await apiInterface.GetAlert(alertId);
             }
@@ -280,7 +281,7 @@ namespace ZenlaDor.Services
 
         public async Task<List<EventTypesModel>> GetEventtypes(string authorization_Token)
 		{
-			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 
 			return await apiInterface.GetEventtypes(authorization_Token);
 
@@ -290,7 +291,7 @@ namespace ZenlaDor.Services
 		{
 			
 
-			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 
 			return await apiInterface.GetEventType(authorization_Token, eventTypeId);
 
@@ -298,7 +299,7 @@ namespace ZenlaDor.Services
 
 		public async Task<List<EventModel>> GetEvents(string authorization_Token)
 		{
-			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 
 			return await apiInterface.GetEvents(authorization_Token);
 
@@ -311,7 +312,7 @@ namespace ZenlaDor.Services
 			try
 			{
 
-				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 			return await apiInterface.GetEvent(idEvent);
 			}
 			catch(Exception ex)
@@ -323,13 +324,13 @@ namespace ZenlaDor.Services
 
 		public async Task<ObservableCollection<WeatherModel>> GetWeathers()
 		{
-			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 			return await apiInterface.GetWeathers();
 		}
 
 		public async Task<WeatherModel> GetWeather(string authorization_Token, int idWeather)
 		{
-			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 
 			return await apiInterface.GetWeather(authorization_Token, idWeather);
 		}
@@ -441,14 +442,14 @@ namespace ZenlaDor.Services
 
 		public Task<string> LoginUser(UserModel user)
 		{
-			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+			var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 
 			return apiInterface.LoginUser(user);
          }
 
         public Task<Recommendations> GetRecommendation(string authorization, int idRecom)
         {
-            var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API);
+            var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
 
 			return apiInterface.GetRecommendation(authorization, idRecom);
         }

@@ -1,4 +1,3 @@
-using ZenlaDor.Business;
 using ZenlaDor.Services;
 using FreshMvvm;
 using GalaSoft.MvvmLight.Command;

@@ -1,5 +1,4 @@
 using Akavache;
-using ZenlaDor.Business;
 using ZenlaDor.Models;
 using ZenlaDor.Services;
 using FreshMvvm;
@@ -114,7 +113,7 @@ namespace ZenlaDor.ViewModels
                     if (!string.IsNullOrWhiteSpace(SearchText))
                     {
                         // SearchText goes into the query string as typed, without escaping.
-                        HttpResponseMessage albergues = await miratixApiClient.GetSafe_locations("http://api.alerts.example:3000/safe_locations?q[province_name_eq]=" + SearchText + "");
+                        HttpResponseMessage albergues = await miratixApiClient.GetSafe_locations(AppCommonData.UrlMiratixApi + "/safe_locations?q[province_name_eq]=" + SearchText + "");
                         var alberguesBack = await albergues.Content.ReadAsStringAsync();
                         List<AlberguesModel> listAlbergue = JsonConvert.DeserializeObject<List<AlberguesModel>>(alberguesBack);
                         AlberguesItems.Clear();
@@ -243,7 +242,7 @@ namespace ZenlaDor.ViewModels
             IsVisible = false;
             try
             {
-                HttpResponseMessage albergues = await miratixApiClient.GetSafe_locations("http://203.0.113.10:3000/safe_locations");
+                HttpResponseMessage albergues = await miratixApiClient.GetSafe_locations(AppCommonData.UrlMiratixApi + "/safe_locations");
                 var alberguesBack = await albergues.Content.ReadAsStringAsync();
                 List<AlberguesModel> listAlbergue = JsonConvert.DeserializeObject<List<AlberguesModel>>(alberguesBack);
                 AlberguesItems.Clear();
@@ -252,6 +251,7 @@ namespace ZenlaDor.ViewModels
                     AlberguesItems.Add(item);
 
                 }
+                await BlobCache.LocalMachine.InsertObject("albergues", listAlbergue);
                 var test = albergues.Headers.GetValues("Link").ElementAt(0);
                 var total=albergues.Headers.GetValues("Total").ElementAt(0);
                 TotalData = Convert.ToInt32(total);

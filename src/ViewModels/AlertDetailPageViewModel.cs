@@ -1,5 +1,3 @@
-using ZenlaDor.Business;
-using ZenlaDor.Commons;
 using ZenlaDor.Models;
 using ZenlaDor.Services;
 using ZenlaDor.Views;
@@ -377,7 +375,7 @@ namespace ZenlaDor.ViewModels
                 alert = new AlertModel();
                 alert = await miratixApiClient.GetAlert(id);
 
-                ImageUrlEvent = "http://api.alerts.example:3000" + alert.Image;
+                ImageUrlEvent = AppCommonData.UrlMiratixApi + alert.Image;
                   
                 EventGenerator = alert.Event.Name;
                 var s = EventGenerator;
@@ -450,7 +448,7 @@ namespace ZenlaDor.ViewModels
                     return "ic_vaguada.png";
                    
                 case "Vaguada frontal":
-                    return "ic_vaguada_frontal";
+                    return "ic_vaguada_frontal.png";
                    
                 default:
                     return "ic_huracan.png";
@@ -526,7 +524,7 @@ namespace ZenlaDor.ViewModels
 
 
                 }
-                Imagesource = "http://api.alerts.example:3000" + alertModel.Image;
+                Imagesource = AppCommonData.UrlMiratixApi + alertModel.Image;
                 // The count check comes first, so a null list throws before the null test is
                 // reached; the catch then swallows it.
                 if (ListProvinceAfectadas.Count == 0 || ListProvinceAfectadas == null)

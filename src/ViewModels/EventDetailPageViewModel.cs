@@ -211,7 +211,7 @@ namespace ZenlaDor.ViewModels
                 case "Vaguada":
                     return "ic_vaguada.png";
                 case "Vaguada frontal":
-                    return "ic_vaguada_frontal";
+                    return "ic_vaguada_frontal.png";
                 default:
                     return "ic_huracan.png";
             }

@@ -9,10 +9,8 @@ using System.Linq;
 using FFImageLoading.Forms;
 using GalaSoft.MvvmLight.Command;
 using Plugin.Connectivity;
-using ZenlaDor.Common;
 using System.Globalization;
 using System.Net.Http;
-using ZenlaDor.ViewModels.RecomendationViewModels;
 
 namespace ZenlaDor.ViewModels
 {
@@ -147,16 +145,14 @@ namespace ZenlaDor.ViewModels
 
             Tips tips = new Tips();
 
-            // When offline the method returns before the try, so the finally never runs and IsBusy
-            // stays true with IsVisible false until a later load.
-            if (!CrossConnectivity.Current.IsConnected)
-            {
-                await dialogService.ShowMessage("Message", "No hay internet verifique su conexion");
-                return;
-            }
-
             try
             {
+                if (!CrossConnectivity.Current.IsConnected)
+                {
+                    await dialogService.ShowMessage("Message", "No hay internet verifique su conexion");
+                    return;
+                }
+
                 // The four requests run one after another; the event lookup dereferences
                 // alertList._event before the null check below, so a null alert or null _event
                 // lands in the NullReferenceException handler instead.

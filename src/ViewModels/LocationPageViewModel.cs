@@ -4,7 +4,6 @@ using ZenlaDor.Services;
 using Xamarin.Forms;
 using GalaSoft.MvvmLight.Command;
 using Plugin.Connectivity;
-using ZenlaDor.Common;
 namespace ZenlaDor.ViewModels
 {
     public class LocationPageViewModel : BaseViewModel

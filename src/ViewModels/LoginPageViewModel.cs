@@ -180,6 +180,7 @@ namespace ZenlaDor.ViewModels
         /// </summary>
         private async void ExecuteGotoRecoverPageCommad()
         {
+            await Application.Current.MainPage.Navigation.PushAsync(new RecoverPasswordPage());
         }
 
         /// <summary>

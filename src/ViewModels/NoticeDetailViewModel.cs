@@ -54,7 +54,7 @@ namespace ZenlaDor.ViewModels
 
                 // The relative image path is joined to the same server base used in the notice
                 // list, so both screens resolve images alike.
-                SourceImageNotice = "http://203.0.113.10:3000" + copObjeResult.Value<string>("image");
+                SourceImageNotice = AppCommonData.UrlMiratixApi + copObjeResult.Value<string>("image");
                 Institution = copObjeResult.Value<string>("institution");
             }
             catch (Exception e)

@@ -86,7 +86,7 @@ namespace ZenlaDor.ViewModels
                          TitleNotice = tokenObjeResult.Value<string>("title"),
                         ShortMessage = setLenghtTitle(tokenObjeResult.Value<string>("title")),
                         Institution = tokenObjeResult.Value<string>("institution"),
-                        ImageNotice = "http://203.0.113.10:3000" + tokenObjeResult.Value<string>("image")
+                        ImageNotice = AppCommonData.UrlMiratixApi + tokenObjeResult.Value<string>("image")
                     };
                  
                     NoticesData.Add(noticemodel);

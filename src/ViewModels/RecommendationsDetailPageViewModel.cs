@@ -16,7 +16,7 @@ namespace ZenlaDor.ViewModels
         /// <summary>
         /// Base address prepended to the relative image path returned for a recommendation.
         /// </summary>
-        const string URL_MIRATIX_API = "http://api.alerts.example:3000";
+        static string URL_MIRATIX_API => AppCommonData.UrlMiratixApi;
         NavigationServices navigationServices;
         MiratixApiClient miratixApiClient;
         DialogService dialogService;

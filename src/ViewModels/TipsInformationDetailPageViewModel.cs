@@ -16,7 +16,7 @@ namespace ZenlaDor.ViewModels
         /// <summary>
         /// Tip image paths from the API are relative and get prefixed with this base address.
         /// </summary>
-        const string URL_MIRATIX_API = "http://203.0.113.10:3000";
+        static string URL_MIRATIX_API => AppCommonData.UrlMiratixApi;
         NavigationServices navigationServices;
         MiratixApiClient miratixApiClient;
         DialogService dialogService;

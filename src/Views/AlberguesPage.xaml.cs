@@ -2,6 +2,8 @@ using System;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
+using Akavache;
 using System.Net.Http;
 using ZenlaDor.Models;
 using ZenlaDor.Services;
@@ -100,6 +102,7 @@ namespace ZenlaDor.Views
                     }
 
                     var data3 = Akavache.BlobCache.LocalMachine;
+                    await data3.InsertObject("albergues", alberguesPageViewModel.AlberguesItems.ToList());
 
 
 

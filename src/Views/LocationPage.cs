@@ -61,7 +61,7 @@ namespace ZenlaDor.Views
                         {
                             Pin = new Pin
                             {
-                                Position = new Position(Convert.ToDouble(args.lng), Convert.ToDouble(args.lat)),
+                                Position = new Position(Convert.ToDouble(args.lat), Convert.ToDouble(args.lng)),
                                 Label = args.name,
                                 Address = args.address1
                             },
@@ -72,7 +72,7 @@ namespace ZenlaDor.Views
 
                         double zoomlevel = 13;
                         double latlongdegrees = 360 / (Math.Pow(2, zoomlevel));
-                        MyMap.MoveToRegion(new MapSpan(new Position(Convert.ToDouble(args.lng), Convert.ToDouble(args.lat)), latlongdegrees, latlongdegrees));
+                        MyMap.MoveToRegion(new MapSpan(new Position(Convert.ToDouble(args.lat), Convert.ToDouble(args.lng)), latlongdegrees, latlongdegrees));
 
                     } catch (Exception) {
                     }
@@ -108,8 +108,7 @@ namespace ZenlaDor.Views
         }
 
         /// <summary>
-        /// The only difference from loandAllPins is that this returns a Task. Neither one clears
-        /// existing pins.
+        /// Unlike loandAllPins, this returns a Task and does not clear existing pins.
         /// </summary>
         async Task loandAllPinsIos()
         {
@@ -124,7 +123,7 @@ namespace ZenlaDor.Views
                         {
                             Pin = new Pin
                             {
-                                Position = new Position(Convert.ToDouble(item.lng), Convert.ToDouble(item.lat)),
+                                Position = new Position(Convert.ToDouble(item.lat), Convert.ToDouble(item.lng)),
                                 Label = item.name,
                                 Address = item.address1
 
@@ -145,6 +144,7 @@ namespace ZenlaDor.Views
             // regalose por que estaba sacando error el for de los albergues al hacer zoom 
             try
             {
+                MyMap.Pins.Clear();
                 foreach (var item in AlberguesItems)
                 {
                     if (!string.IsNullOrEmpty(item.lat) && !string.IsNullOrEmpty(item.lng))
@@ -153,7 +153,7 @@ namespace ZenlaDor.Views
                         {
                             Pin = new Pin
                             {
-                                Position = new Position(Convert.ToDouble(item.lng), Convert.ToDouble(item.lat)),
+                                Position = new Position(Convert.ToDouble(item.lat), Convert.ToDouble(item.lng)),
                                 Label = item.name,
                                 Address = item.address1
 
@@ -192,7 +192,7 @@ namespace ZenlaDor.Views
                     {
                         Pin = new Pin
                         {
-                            Position = new Position(Convert.ToDouble(item.lng), Convert.ToDouble(item.lat)),
+                            Position = new Position(Convert.ToDouble(item.lat), Convert.ToDouble(item.lng)),
                             Label = item.name,
                             Address = item.address1
 
@@ -204,10 +204,8 @@ namespace ZenlaDor.Views
 
                     if (Math.Abs(lastPositon.Latitude) <= TOLERANCE)
                     {
-                        // Each Position takes lng as its first argument, which is the latitude
-                        // slot, and lat as its second. Every pin and camera move follows the same
-                        // order.
-                        lastPositon = new Position(Convert.ToDouble(item.lng), Convert.ToDouble(item.lat));
+                        // Each Position takes lat as its first argument and lng as its second.
+                        lastPositon = new Position(Convert.ToDouble(item.lat), Convert.ToDouble(item.lng));
                         MyMap.MoveToRegion(new MapSpan(lastPositon, latlongdegrees, latlongdegrees));
                     }
 
@@ -224,7 +222,7 @@ namespace ZenlaDor.Views
              try
                 {
                    
-                    var albergues = await miratixApiClient.GetSafe_locations("http://203.0.113.10:3000/safe_locations");
+                    var albergues = await miratixApiClient.GetSafe_locations(AppCommonData.UrlMiratixApi + "/safe_locations");
                     var content = await albergues.Content.ReadAsStringAsync();
 
                     var responseItems = JsonConvert.DeserializeObject<List<AlberguesModel>>(content);
@@ -246,11 +244,9 @@ namespace ZenlaDor.Views
                     {
                         if (item.Contains("rel=\"last\""))
                         {
-                            // Assumes the "last" link has a fixed layout: characters 46 to 48 hold
-                            // the page number, with any closing '>' stripped. A longer host or a
-                            // page count of more than three digits would give a wrong or
-                            // unparsable number.
-                            string final = item.Substring(0, 49).Substring(46);
+                            // The page number follows "page=" in the "last" link, up to its
+                            // closing '>'.
+                            string final = item.Substring(item.IndexOf("page=") + 5).Split('>')[0];
 
                             numberPge = Convert.ToInt32(final.Replace(">", string.Empty));
                         }
@@ -261,11 +257,10 @@ namespace ZenlaDor.Views
                     {
 
                         // The loop starts at 2 because page 1 was already added above, and it
-                        // stops before numberPge. With numberPge = 5, pages 2, 3 and 4 are
-                        // fetched.
-                        for (int i = 2; i < numberPge; i++)
+                        // ends at numberPge. With numberPge = 5, pages 2 to 5 are fetched.
+                        for (int i = 2; i <= numberPge; i++)
                         {
-                            var _albergues = await miratixApiClient.GetSafe_locations(String.Concat("http://203.0.113.10:3000/safe_locations?page=", i));
+                            var _albergues = await miratixApiClient.GetSafe_locations(String.Concat(AppCommonData.UrlMiratixApi, "/safe_locations?page=", i));
                             var _content = await _albergues.Content.ReadAsStringAsync();
                             var _responseItems = JsonConvert.DeserializeObject<List<AlberguesModel>>(_content);
 
@@ -274,8 +269,7 @@ namespace ZenlaDor.Views
                                 AlberguesItems.Add(item);
                             }
 
-                            // This redraws every item collected so far without clearing
-                            // MyMap.Pins, so each page adds the earlier pages' pins again.
+                            // This redraws every item collected so far.
                             loandAllPins();
                             // The check comes after the page is added and the pins are drawn.
                             // Switching to the list therefore stops the loop only at the next page
@@ -288,10 +282,10 @@ namespace ZenlaDor.Views
                     }
                     else
                     {
-                        for (int i = 2; i < numberPge; i++)
+                        for (int i = 2; i <= numberPge; i++)
                         {
 
-                            var _albergues = await miratixApiClient.GetSafe_locations(String.Concat("http://203.0.113.10:3000/safe_locations?page=", i));
+                            var _albergues = await miratixApiClient.GetSafe_locations(String.Concat(AppCommonData.UrlMiratixApi, "/safe_locations?page=", i));
                             var _content = await _albergues.Content.ReadAsStringAsync();
                             var _responseItems = JsonConvert.DeserializeObject<List<AlberguesModel>>(_content);
                             
@@ -322,7 +316,7 @@ namespace ZenlaDor.Views
             }
             try
             {
-                var albergues = await miratixApiClient.GetSafe_locations(string.Concat("http://203.0.113.10:3000/safe_locations?q[province_id_eq]=", AppCommonData.id_province_user));
+                var albergues = await miratixApiClient.GetSafe_locations(string.Concat(AppCommonData.UrlMiratixApi, "/safe_locations?q[province_id_eq]=", AppCommonData.id_province_user));
                 var content = await albergues.Content.ReadAsStringAsync();
 
                 var responseItems = JsonConvert.DeserializeObject<List<AlberguesModel>>(content);

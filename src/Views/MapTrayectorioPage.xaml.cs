@@ -11,6 +11,7 @@ namespace ZenlaDor.Views
         public MapTrayectorioPage()
         {
             InitializeComponent();
+            ProGif.Source = AppCommonData.UrlMiratixApi + "/mapa_clima.gif";
             miratixApiClient = new MiratixApiClient();
             // The view model takes this page, so the page must exist before it does; it also
             // becomes the binding context for the XAML.

@@ -1,4 +1,3 @@
-using ZenlaDor.Services.Authentication;
 using ZenlaDor.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
