@@ -1,6 +1,5 @@
 namespace ZenlaDor.ViewModels
 {
-	using ZenlaDor.Extensions;
 	using ZenlaDor.Models;
 	using ZenlaDor.Services;
 	using ZenlaDor.Views;

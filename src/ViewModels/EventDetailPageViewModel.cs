@@ -49,6 +49,7 @@ namespace ZenlaDor.ViewModels
             Title = "Detalle Del Evento";
             this.navigationServices = new NavigationServices();
             this.miratixApiClient = new MiratixApiClient();
+            GoToFilterPage = new Command(async () => await navigationServices.NavigationEvent(Title));
             // async void, so the properties fill in after construction and any failure leaves them
             // empty.
             SetDetailById(id);

@@ -36,7 +36,7 @@ namespace ZenlaDor.Views
                 case Device.Android:
                     // The Android redirect scheme is the client ID reversed, the form Google uses
                     // for installed apps.
-                    redirectUri = "com.googleusercontent.apps.YOUR_ANDROID_CLIENT_ID:oauth2redirect";
+                    redirectUri = "com.googleusercontent.apps.your-android-client-id:oauth2redirect";
                     break;
                 case Device.iOS:
                     redirectUri = "com.xamarin.traditional.standard.samples.oauth.providers.ios:/oauth2redirect";
