@@ -17,8 +17,14 @@ namespace Akavache
             public JToken Value;
             public DateTimeOffset? Expires;
 
-            public bool IsExpired => Expires.HasValue && Expires.Value <= DateTimeOffset.Now;
+            public bool IsExpired()
+            {
+                return Expires.HasValue && Expires.Value <= DateTimeOffset.Now;
+            }
         }
+
+        // Strings that look like dates are kept as written, not turned into dates.
+        static readonly JsonSerializerSettings readSettings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
 
         readonly string name;
         readonly object gate = new object();
@@ -34,7 +40,7 @@ namespace Akavache
         {
             lock (gate)
             {
-                IEnumerable<string> keys = Entries().Where(e => !e.Value.IsExpired).Select(e => e.Key).ToList();
+                IEnumerable<string> keys = Entries().Where(e => !e.Value.IsExpired()).Select(e => e.Key).ToList();
                 return new CacheResult<IEnumerable<string>>(Observable.Return(keys));
             }
         }
@@ -44,7 +50,7 @@ namespace Akavache
             lock (gate)
             {
                 var entries = Entries();
-                foreach (var key in entries.Where(e => e.Value.IsExpired).Select(e => e.Key).ToList())
+                foreach (var key in entries.Where(e => e.Value.IsExpired()).Select(e => e.Key).ToList())
                 {
                     entries.Remove(key);
                 }
@@ -58,7 +64,7 @@ namespace Akavache
             lock (gate)
             {
                 Entry entry;
-                if (!Entries().TryGetValue(key, out entry) || entry.IsExpired)
+                if (!Entries().TryGetValue(key, out entry) || entry.IsExpired())
                 {
                     return new CacheResult<T>(Observable.Throw<T>(new KeyNotFoundException("The given key '" + key + "' was not present in the cache.")));
                 }
@@ -86,13 +92,13 @@ namespace Akavache
         /// </summary>
         Dictionary<string, Entry> Entries()
         {
-            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), BlobCache.ApplicationName);
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), BlobCache.ApplicationName);
             var file = Path.Combine(folder, name + ".json");
             if (file != path)
             {
                 path = file;
                 entries = File.Exists(file)
-                    ? JsonConvert.DeserializeObject<Dictionary<string, Entry>>(File.ReadAllText(file)) ?? new Dictionary<string, Entry>()
+                    ? JsonConvert.DeserializeObject<Dictionary<string, Entry>>(File.ReadAllText(file), readSettings) ?? new Dictionary<string, Entry>()
                     : new Dictionary<string, Entry>();
             }
             return entries;
