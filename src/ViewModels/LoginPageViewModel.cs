@@ -301,6 +301,7 @@ namespace ZenlaDor.ViewModels
 
 
                 AppCommonData.user_mame = ResponseLogin.user.name;
+                AppCommonData.email_user = Email;
 
 
                 // Convert.ToInt32 returns 0 when province_id is null and throws when it is not

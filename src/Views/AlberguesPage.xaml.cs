@@ -84,7 +84,7 @@ namespace ZenlaDor.Views
 
              // Prefetch once the visible item is within 10 of the end. For example, with 30 items
              // the last index is 29, so showing item 19 starts loading the next page.
-             if (itemIndex + 10 >= lastItemIndex)
+             if (itemIndex + 10 >= lastItemIndex && !alberguesPageViewModel.IsFilterActive)
             {
                 alberguesPageViewModel.IsLoadingIncrementally = true;
 

@@ -83,7 +83,7 @@ namespace ZenlaDor.Views
                 
         }
 
-        private void ValueChanged(object sender, EventArgs eventArgs)
+        private async void ValueChanged(object sender, EventArgs eventArgs)
         {
             int tab = SegControl.SelectedSegment;
 
@@ -92,11 +92,8 @@ namespace ZenlaDor.Views
             {
                 case 0:
                     StopLoandData = false;
-                    // Both calls are async void and are not awaited, so the province load and the
-                    // full load run at the same time. Each one swaps AlberguesItems for a new
-                    // collection, and the loops then read whichever instance the field holds at
-                    // that moment.
-                    loandAlberguesByProvinceUser();
+                    // The province pins are drawn before the full load replaces AlberguesItems.
+                    await loandAlberguesByProvinceUser();
                     loanData();
 
                     break;
@@ -308,7 +305,7 @@ namespace ZenlaDor.Views
                 }
         }
 
-        public async void loandAlberguesByProvinceUser()
+        public async Task loandAlberguesByProvinceUser()
         {
             AlberguesItems = new ObservableCollection<AlberguesModel>();
             if (Device.RuntimePlatform == Device.iOS) {

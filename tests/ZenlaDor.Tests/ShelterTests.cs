@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace ZenlaDor.Tests
+{
+    public class ShelterTests : AppTest
+    {
+        string Open()
+        {
+            EnterAnonymous();
+            Do("menu");
+            return Do("tap Albergues");
+        }
+
+        List<string> Shelters(int? province = null)
+        {
+            lock (Data.Sync)
+                return Data.Table("safe_locations").Where(s => province == null || (int)s["province_id"] == province)
+                    .Select(s => s["name"] + " | " + s["address1"]).ToList();
+        }
+
+        static List<string> Lines(string screen, string kind) =>
+            screen.Split('\n').Where(l => l.StartsWith(kind)).Select(l => l.Substring(kind.Length)).ToList();
+
+        static List<string> Labels(string screen) => Lines(screen, "  pin: ").Select(p => p.Substring(0, p.LastIndexOf(" ("))).ToList();
+
+        static List<string> Rows(string screen) => Lines(screen, "* row: ic_location_red.png | ").Select(r => r.Replace(" | ic_arrow_gray.png", "")).ToList();
+
+        static double[] Place(string line)
+        {
+            var m = Regex.Match(line, @"(-?[\d.]+), (-?[\d.]+)");
+            return new[] { double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), double.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) };
+        }
+
+        [Fact]
+        public void MapShowsProvinceThenEveryPageOnce()
+        {
+            Open();
+            Do("tap Listado");
+            Do("back");
+            var screen = Do("tap Mapa");
+            Assert.Equal(Shelters(25), Labels(screen));
+            var last = Shelters().Last();
+            var watch = Stopwatch.StartNew();
+            while (!Labels(screen).Contains(last) && watch.ElapsedMilliseconds < 30000)
+                screen = Do("show");
+            // Four pages (the last one "4>;") at the test's own server address.
+            Assert.Equal(Shelters().OrderBy(s => s), Labels(screen).OrderBy(s => s));
+            Assert.All(Lines(screen, "  pin: ").Concat(Lines(screen, "  map region: ")).Select(Place), p =>
+            {
+                Assert.InRange(p[0], 17.5, 20);
+                Assert.InRange(p[1], -72, -68);
+            });
+        }
+
+        [Fact]
+        public void ListPagesOnAndSearchesByProvince()
+        {
+            Open();
+            // The first ten rows appear, and their ItemAppearing loads the next page.
+            Assert.Equal(Shelters().Take(20), Rows(Do("tap Listado")));
+            Do("pick Buscar por provincias=Azua");
+            Assert.Equal(Shelters(2), Rows(Do("tap ic_lupa_white.png")));
+        }
+
+        [Fact]
+        public void TappedShelterShowsItsPin()
+        {
+            Open();
+            Do("tap Listado");
+            var screen = Do("tap Hermanas Mirabal | Sector Centro");
+            Assert.StartsWith("== LocationPage", screen);
+            Assert.Equal(new[] { "Politécnico Hermanas Mirabal | Sector Centro (18.4242, -70.088)" }, Lines(screen, "  pin: "));
+            Assert.Contains("map region: 18.4242, -70.088", screen);
+        }
+    }
+}
