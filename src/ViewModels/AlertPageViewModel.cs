@@ -249,7 +249,7 @@ namespace ZenlaDor.ViewModels
 
         /// <summary>
         /// Maps an event-type name from the API to an icon file; unknown names fall back to the
-        /// hurricane icon. "Vaguada frontal" returns a name with no ".png" extension.
+        /// hurricane icon.
         /// </summary>
         private async Task<string> SetImageEvent(int eventtypeId)
         {

@@ -49,6 +49,19 @@ namespace ZenlaDor.Tests
         protected string Do(string command) => Phone.Do(command);
 
         /// <summary>
+        /// Shows the screen again until it holds the text, 30 s at most (pages that load without
+        /// a busy sign).
+        /// </summary>
+        protected string Until(string text, string screen = null)
+        {
+            var end = DateTime.Now.AddSeconds(30);
+            screen = screen ?? Do("show");
+            while (!screen.Contains(text) && DateTime.Now < end)
+                screen = Do("show");
+            return screen;
+        }
+
+        /// <summary>
         /// From a first run to the home screen as an anonymous user of the given province.
         /// </summary>
         protected string EnterAnonymous(string province = "Santiago")

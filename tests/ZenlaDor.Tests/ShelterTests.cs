@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -44,10 +43,7 @@ namespace ZenlaDor.Tests
             Do("back");
             var screen = Do("tap Mapa");
             Assert.Equal(Shelters(25), Labels(screen));
-            var last = Shelters().Last();
-            var watch = Stopwatch.StartNew();
-            while (!Labels(screen).Contains(last) && watch.ElapsedMilliseconds < 30000)
-                screen = Do("show");
+            screen = Until("pin: " + Shelters().Last() + " (", screen);
             // Four pages (the last one "4>;") at the test's own server address.
             Assert.Equal(Shelters().OrderBy(s => s), Labels(screen).OrderBy(s => s));
             Assert.All(Lines(screen, "  pin: ").Concat(Lines(screen, "  map region: ")).Select(Place), p =>
