@@ -9,7 +9,7 @@ namespace SegmentedControl.FormsPlugin.Abstractions
     public class SegmentedControl : View
     {
         public static readonly BindableProperty SelectedSegmentProperty = BindableProperty.Create(
-            nameof(SelectedSegment), typeof(int), typeof(SegmentedControl), 0, BindingMode.TwoWay,
+            nameof(SelectedSegment), typeof(int), typeof(SegmentedControl), -1, BindingMode.TwoWay,
             propertyChanged: (bindable, oldValue, newValue) => ((SegmentedControl)bindable).ValueChanged?.Invoke(bindable, EventArgs.Empty));
 
         public static readonly BindableProperty TintColorProperty = BindableProperty.Create(
@@ -18,7 +18,8 @@ namespace SegmentedControl.FormsPlugin.Abstractions
         public IList<SegmentedControlOption> Children { get; } = new List<SegmentedControlOption>();
 
         /// <summary>
-        /// Index of the selected segment; setting it to a new value raises ValueChanged.
+        /// Index of the selected segment, -1 (none) until one is chosen or bound; setting it to a
+        /// new value raises ValueChanged.
         /// </summary>
         public int SelectedSegment
         {

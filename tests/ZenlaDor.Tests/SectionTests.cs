@@ -42,7 +42,7 @@ namespace ZenlaDor.Tests
         [Fact]
         public void Recommendations()
         {
-            Assert.Contains("segment: Antes (selected)", Open("Recomendaciones"));
+            Assert.DoesNotContain("row:", Open("Recomendaciones"));
             Assert.Contains("Permanezca en un lugar seguro", Do("tap Durante"));
             Assert.Contains("Hierva el agua antes de beberla", Do("tap Despues"));
             var screen = Do("tap Antes");

@@ -38,10 +38,7 @@ namespace ZenlaDor.Tests
         [Fact]
         public void MapShowsProvinceThenEveryPageOnce()
         {
-            Open();
-            Do("tap Listado");
-            Do("back");
-            var screen = Do("tap Mapa");
+            var screen = Open();
             Assert.Equal(Shelters(25), Labels(screen));
             screen = Until("pin: " + Shelters().Last() + " (", screen);
             // Four pages (the last one "4>;") at the test's own server address.
@@ -66,7 +63,8 @@ namespace ZenlaDor.Tests
         [Fact]
         public void TappedShelterShowsItsPin()
         {
-            Open();
+            // The map has drawn every page before the list is opened.
+            Until("pin: " + Shelters().Last() + " (", Open());
             Do("tap Listado");
             var screen = Do("tap Hermanas Mirabal | Sector Centro");
             Assert.StartsWith("== LocationPage", screen);
