@@ -1,9 +1,5 @@
-using System;
-using System.Collections.Generic;
-using ZenlaDor.Models;
-using ZenlaDor.Services;
+using ZenlaDor.Helpers;
 using ZenlaDor.ViewModels;
-using Plugin.Connectivity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -13,52 +9,16 @@ namespace ZenlaDor.Views
 	public partial class AddProvincePage : ContentPage
 	{
 		AddProvincePageViewModel addProvincePageViewModel;
-		MiratixApiClient miratixApiClient;
 
 		public AddProvincePage()
 		{
 			InitializeComponent();
-			miratixApiClient = new MiratixApiClient();
 			BindingContext = addProvincePageViewModel = new AddProvincePageViewModel(this);
 		}
 
-		/// <summary>
-		/// Fills the province picker once, as UpdateProfilePage does; the view model reads the
-		/// picked name through SelectText.
-		/// </summary>
 		protected async override void OnAppearing()
 		{
-			if (PickerProvi.Items.Count > 0)
-				return;
-
-			addProvincePageViewModel.IsBusy = true;
-			addProvincePageViewModel.IsVisible = false;
-			try
-			{
-				if (!CrossConnectivity.Current.IsConnected)
-				{
-					await DisplayAlert("Inconveniente", "Revise su conexion a internet", "ok");
-					return;
-				}
-
-				List<ProvinceModel> allProvinces = await miratixApiClient.GetProvinces();
-				if (allProvinces == null)
-				{
-					await DisplayAlert("Inconveniente", "Revise su conexion a internet", "ok");
-					return;
-				}
-
-				foreach (var item in allProvinces)
-					PickerProvi.Items.Add(item.Name);
-			}
-			catch (Exception)
-			{
-			}
-			finally
-			{
-				addProvincePageViewModel.IsBusy = false;
-				addProvincePageViewModel.IsVisible = true;
-			}
+			await ProvincePicker.Fill(this, PickerProvi, addProvincePageViewModel);
 		}
 	}
 }
