@@ -67,6 +67,18 @@ namespace ZenlaDor.Host
 		List<Page> appeared = new List<Page>();
 		App app;
 
+		// The app's HTTP requests in flight: the screen is still loading while any runs.
+		static int requests;
+		static readonly ActivityListener http = new ActivityListener
+		{
+			ShouldListenTo = source => source.Name == "System.Net.Http",
+			Sample = (ref ActivityCreationOptions<ActivityContext> o) => ActivitySamplingResult.PropagationData,
+			ActivityStarted = a => Interlocked.Increment(ref requests),
+			ActivityStopped = a => Interlocked.Decrement(ref requests),
+		};
+
+		static Phone() => ActivitySource.AddActivityListener(http);
+
 		/// <summary>
 		/// The last screen printed.
 		/// </summary>
@@ -143,7 +155,7 @@ namespace ZenlaDor.Host
 
 		/// <summary>
 		/// Returns the screen once it has stayed the same for a moment with nothing loading,
-		/// waiting 10 seconds at most.
+		/// waiting 30 seconds at most.
 		/// </summary>
 		string Settle()
 		{
@@ -171,9 +183,9 @@ namespace ZenlaDor.Host
 					last = screen;
 					since = watch.ElapsedMilliseconds;
 				}
-				else if (!busy && watch.ElapsedMilliseconds - since >= 500)
+				else if (!busy && Volatile.Read(ref requests) == 0 && watch.ElapsedMilliseconds - since >= 500)
 					return screen;
-				if (watch.ElapsedMilliseconds > 10000)
+				if (watch.ElapsedMilliseconds > 30000)
 					return screen;
 				Thread.Sleep(50);
 			}
