@@ -67,9 +67,8 @@ namespace ZenlaDor.ViewModels
 		}
 
 		/// <summary>
-		/// The registration methods are async void, so this method does not wait for them: the
-		/// finally block resets IsBusy and IsVisible as soon as the chosen method reaches its first
-		/// await.
+		/// Waits for the chosen registration method, so IsBusy and IsVisible are reset only when it
+		/// has ended.
 		/// </summary>
 		async Task ExecuteGoToHomePageCommad()
 		{
@@ -88,27 +87,27 @@ namespace ZenlaDor.ViewModels
 				{
 
 					// typeAccount selects the provider: 0 is Facebook, 1 is Google and 2 is
-					// Twitter. Any other value, including a missing key, falls through the switch
-					// and nothing is registered.
+					// Twitter. Any other value falls through the switch and nothing is
+					// registered; a missing key ends in the catch, which tells the user.
 					var type = await Akavache.JsonSerializationMixin.GetObject<int>(Akavache.BlobCache.Secure, "typeAccount");
 
-					// Each case reads the profile saved under its own LocalMachine key and starts
-					// the matching registration without awaiting it.
+					// Each case reads the profile saved under its own LocalMachine key and runs
+					// the matching registration.
 					switch (type)
 					{
 						case 0:
 							var FacebookProfilData = await Akavache.JsonSerializationMixin.GetObject<FacebookResponse>(Akavache.BlobCache.LocalMachine, "FacebookProfilData");
-							RegisterUserWithDataFromFacebook(FacebookProfilData);
+							await RegisterUserWithDataFromFacebook(FacebookProfilData);
 							break;
 
 						case 1:
 							var GoogleProfilData = await Akavache.JsonSerializationMixin.GetObject<GoogleResponse>(Akavache.BlobCache.LocalMachine, "GoogleProfilData");
-							RegisterUserWithDataFromGooglek(GoogleProfilData);
+							await RegisterUserWithDataFromGooglek(GoogleProfilData);
 							break;
 
 						case 2:
 							var twiterProfilData = await Akavache.JsonSerializationMixin.GetObject<TwiterResponse>(Akavache.BlobCache.LocalMachine, "TwiterProfilData");
-							RegisterUserWithDataFromTwiter(twiterProfilData);
+							await RegisterUserWithDataFromTwiter(twiterProfilData);
 							break;
 
 					}
@@ -120,6 +119,7 @@ namespace ZenlaDor.ViewModels
 			}
 			catch (Exception)
 			{
+				await dialogService.ShowMessage("Mensaje", "Verifique su conexion los datos introducidos y intentelo denuevo.");
 			}
 			finally
 			{
@@ -130,10 +130,9 @@ namespace ZenlaDor.ViewModels
 		}
 		
 		/// <summary>
-		/// Declared async void, so callers cannot await it or see its exceptions; every failure
-		/// ends in the empty catch below.
+		/// Every failure ends in the catch below, which tells the user.
 		/// </summary>
-		async void RegisterUserWithDataFromTwiter(TwiterResponse twiterProfilData)
+		async Task RegisterUserWithDataFromTwiter(TwiterResponse twiterProfilData)
 		{
 			try
 			{
@@ -151,7 +150,7 @@ namespace ZenlaDor.ViewModels
 
 					// This cast succeeds only if the server returns a JSON array. An empty array
 					// passes the null check, and then oResponseList[0] throws, so the catch ends
-					// the method without any message.
+					// the method with its message.
 					var oResponseList = (JArray)JsonConvert.DeserializeObject(oResult);
 
 					if (oResponseList is null)
@@ -216,6 +215,13 @@ namespace ZenlaDor.ViewModels
 					}
 					else
 					{
+						// An empty reply means the request failed; a refused signup of an email
+						// already registered comes with the server's reply and signs the user in.
+						if (string.IsNullOrEmpty(oResult))
+						{
+							await dialogService.ShowMessage("Mensaje", "Verifique su conexion los datos introducidos y intentelo denuevo.");
+							return;
+						}
 						var oUserTwiter = new Dictionary<string, string>();
 						oUserTwiter.Add("User", twiterProfilData.email);
 						oUserTwiter.Add("Password", AppCommonData.TokenSocialRed);
@@ -253,6 +259,7 @@ namespace ZenlaDor.ViewModels
 			}
 			catch (Exception)
 			{
+				await dialogService.ShowMessage("Mensaje", "Verifique su conexion los datos introducidos y intentelo denuevo.");
 			}
 
 		}
@@ -261,7 +268,7 @@ namespace ZenlaDor.ViewModels
 		/// Same flow as the Twitter method, using the Google profile fields and the Google storage
 		/// keys. picture is the avatar.
 		/// </summary>
-		async void RegisterUserWithDataFromGooglek(GoogleResponse googleProfilData)
+		async Task RegisterUserWithDataFromGooglek(GoogleResponse googleProfilData)
 		{
 			try
 			{
@@ -331,6 +338,11 @@ namespace ZenlaDor.ViewModels
 					}
 					else
 					{
+						if (string.IsNullOrEmpty(oResult))
+						{
+							await dialogService.ShowMessage("Mensaje", "Verifique su conexion los datos introducidos y intentelo denuevo.");
+							return;
+						}
 
 						var oUserGoogle = new Dictionary<string, string>();
 						oUserGoogle.Add("User", googleProfilData.email);
@@ -368,6 +380,7 @@ namespace ZenlaDor.ViewModels
 			}
 			catch (Exception)
 			{
+				await dialogService.ShowMessage("Mensaje", "Verifique su conexion los datos introducidos y intentelo denuevo.");
 			}
 
 		}
@@ -375,10 +388,10 @@ namespace ZenlaDor.ViewModels
 
 
 		/// <summary>
-		/// Same flow as the Twitter method, using the Facebook fields. Picture.Data.Url must be
-		/// non-null, or the request cannot be built.
+		/// Same flow as the Twitter method, using the Facebook fields. A profile without a picture
+		/// is sent with no avatar_url.
 		/// </summary>
-		async void RegisterUserWithDataFromFacebook(FacebookResponse profileFacebookData)
+		async Task RegisterUserWithDataFromFacebook(FacebookResponse profileFacebookData)
 		{
 			try
 			{
@@ -400,10 +413,8 @@ namespace ZenlaDor.ViewModels
 						return;
 					}
 
-					// Dereferencing Picture.Data.Url throws if Facebook returned no picture, which
-					// ends the method in the catch before any request is sent.
 					oResult = JsonConvert.SerializeObject(
-											new { user = new { User = profileFacebookData.Email, Password = AppCommonData.TokenSocialRed, name = profileFacebookData.Name, passwordConfirmation = AppCommonData.TokenSocialRed, device = AppCommonData.device_id.Trim(), type = "user", avatar_url = profileFacebookData.Picture.Data.Url, province_id = oResponseList[0].Value<string>("id") } }
+											new { user = new { User = profileFacebookData.Email, Password = AppCommonData.TokenSocialRed, name = profileFacebookData.Name, passwordConfirmation = AppCommonData.TokenSocialRed, device = AppCommonData.device_id.Trim(), type = "user", avatar_url = profileFacebookData.Picture?.Data?.Url, province_id = oResponseList[0].Value<string>("id") } }
 										);
 
 					oResult = await miratixApiClient.PostForm(oResult, "/signup");
@@ -431,7 +442,7 @@ namespace ZenlaDor.ViewModels
 								province_id = oResponseList[0].Value<string>("id"),
 								device = AppCommonData.device_id,
 								token = us.auth_token,
-								avatar_url = profileFacebookData.Picture.Data.Url
+								avatar_url = profileFacebookData.Picture?.Data?.Url
 
 							}
 
@@ -447,6 +458,11 @@ namespace ZenlaDor.ViewModels
 					}
 					else
 					{
+						if (string.IsNullOrEmpty(oResult))
+						{
+							await dialogService.ShowMessage("Mensaje", "Verifique su conexion los datos introducidos y intentelo denuevo.");
+							return;
+						}
 						var oUserFb = new Dictionary<string, string>();
 						oUserFb.Add("User", profileFacebookData.Email);
 						oUserFb.Add("Password", AppCommonData.TokenSocialRed);
@@ -463,14 +479,14 @@ namespace ZenlaDor.ViewModels
 								email = profileFacebookData.Email.ToLower().Trim(),
 								province_id = oResponseList[0].Value<string>("id"),
 								device = AppCommonData.device_id,								
-								avatar_url = profileFacebookData.Picture.Data.Url
+								avatar_url = profileFacebookData.Picture?.Data?.Url
 
 							}
 
 						};
 
 						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthFacebook", Anonimus);
-						// Repeats the IsFacebookUser write from line 411. The stored value stays
+						// Repeats the IsFacebookUser write above. The stored value stays
 						// true either way.
 						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.LocalMachine, "IsFacebookUser", true);
 						AppCommonData.user_mame = profileFacebookData.Name;
@@ -485,6 +501,7 @@ namespace ZenlaDor.ViewModels
 			}
 			catch (Exception)
 			{
+				await dialogService.ShowMessage("Mensaje", "Verifique su conexion los datos introducidos y intentelo denuevo.");
 			}
 
 		}

@@ -77,7 +77,7 @@ namespace ZenlaDor.ViewModels
                     if (stringResult != null)
                     {
                         // Assumes the province lookup returns a JSON array whose first element has
-                        // an integer "id"; an empty array throws and the exception is swallowed.
+                        // an integer "id"; an empty array throws and the catch tells the user.
                         var jsonArray = (JArray)JsonConvert.DeserializeObject(stringResult);
                         var anonimus = new
                         {
@@ -137,6 +137,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (System.Exception)
             {
+                await dialogService.ShowMessage("Error", "Intentelo nuevamente mas tarde");
             }
             finally
             {

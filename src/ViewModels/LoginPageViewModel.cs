@@ -260,15 +260,16 @@ namespace ZenlaDor.ViewModels
 
                 string result = (dataFromRequest);
 
-                // A null response code shows the warning but does not return, so parsing and
-                // saving still go ahead afterwards.
-                if (AppCommonData.response_code == null)
+                // PostForm leaves the code empty when the login fails; the warning ends the login
+                // before anything is parsed or saved.
+                if (string.IsNullOrEmpty(AppCommonData.response_code))
                 {
                     await dialogService.ShowMessage("Mensaje", "Verifique los datos introducidos.");
+                    return;
                 }
 
                 // A null or malformed result throws here or on the property reads below, and the
-                // catch ends the login silently.
+                // catch ends the login with its message.
                 var ResponseLogin = JsonConvert.DeserializeObject<Anonimus>(result);
 
 
@@ -322,7 +323,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception ex)
             {
-
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al conectarse al servidor");
             }
             finally
             {

@@ -126,6 +126,7 @@ namespace ZenlaDor.ViewModels
         {
             IsVisible = false;
             IsBusy = true;
+            var locating = false;
             try
             {
                 var userToken = JsonConvert.SerializeObject(new { email = AppCommonData.email_user });
@@ -138,7 +139,9 @@ namespace ZenlaDor.ViewModels
                 // Accuracy is in meters; a fix taking more than 4000 ms fails or returns null, and
                 // both cases fall back to fixed coordinates -40.0, -10.0.
                 locator.DesiredAccuracy = 50;
+                locating = true;
                 var position = await locator.GetPositionAsync(timeoutMilliseconds: 4000);
+                locating = false;
 
                 if (position == null)
                 {
@@ -178,7 +181,9 @@ namespace ZenlaDor.ViewModels
                     await dialogService.ShowMessage("Mensaje", "Describa el problema por favor..");
                 }
             }
-            catch (Exception es)
+            // Only a failed location fix is retried here with the fixed coordinates; a failed user
+            // lookup or report post is not repeated, the user is told instead.
+            catch (Exception es) when (locating)
             {
                 var userToken = JsonConvert.SerializeObject(new { email = AppCommonData.email_user });
                 var responseUserId = await miratixApiClient.PostFormEspecial("/users/by_email", userToken);
@@ -201,6 +206,10 @@ namespace ZenlaDor.ViewModels
                     await dialogService.ShowMessage("Mensaje", "Describa el problema por favor..");
                 }
 
+            }
+            catch (Exception)
+            {
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al conectarse al servidor");
             }
             finally
             {

@@ -85,7 +85,7 @@ namespace ZenlaDor.ViewModels
                 //obtenemos el tipo de usuario
                 var IsAnmymousUserLogin = await BlobCache.LocalMachine.GetObject<Boolean>("IsAnmymousUserLogin");
                 // With Akavache, a missing key makes GetObject fail. The catch below then ends the
-                // command without any message.
+                // command with its message.
                 var IsFacebookUser = await BlobCache.LocalMachine.GetObject<Boolean>("IsFacebookUser");
                 var IsGoogleUser = await BlobCache.LocalMachine.GetObject<Boolean>("IsGoogleUser");
                 var IsTwiterUser = await BlobCache.LocalMachine.GetObject<Boolean>("IsTwiterUser");
@@ -103,9 +103,9 @@ namespace ZenlaDor.ViewModels
                     //Obtenemos el id de la entidad selecionada para que sea actualizado el usuario.
                     var responseProvince = await miratixApiClient.GetProviceByName(SelectText);
                     // Any JSON that is not an array makes this cast throw, which the catch below
-                    // handles. The null check only covers a null result from deserialization.
+                    // handles. The check covers a null result and a lookup that found no province.
                     var provinceJarray = (JArray)JsonConvert.DeserializeObject(responseProvince);
-                    if (provinceJarray == null)
+                    if (provinceJarray == null || provinceJarray.Count == 0)
                     {
                         await dialogService.ShowMessage("Mensaje", "Verifique su conexion los datos introducidos y intentelo denuevo.");
                         return;
@@ -177,9 +177,9 @@ namespace ZenlaDor.ViewModels
                 var responseProvinceObject = await miratixApiClient.GetProviceByName(SelectText);
                 var provinceJarrayOtrherUser = (JArray)JsonConvert.DeserializeObject(responseProvinceObject);
 
-                // As in the anonymous branch, only a null result is handled here. A non-array
+                // As in the anonymous branch, a null or empty result is handled here. A non-array
                 // response throws inside the cast.
-                if (provinceJarrayOtrherUser == null)
+                if (provinceJarrayOtrherUser == null || provinceJarrayOtrherUser.Count == 0)
                 {
                     await dialogService.ShowMessage("Mensaje", "Verifique su conexion los datos introducidos y intentelo denuevo.");
                     return;
@@ -294,8 +294,9 @@ namespace ZenlaDor.ViewModels
             }
             catch(Exception)
             {
-                // Every exception ends the command with no message shown. The finally block still
+                // Every exception ends the command with this message. The finally block still
                 // restores the busy and visibility state.
+                await dialogService.ShowMessage("Mensaje", "Verifique su conexion los datos introducidos y intentelo denuevo.");
                 return;
             }
             finally

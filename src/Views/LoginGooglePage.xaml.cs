@@ -85,15 +85,15 @@ namespace ZenlaDor.Views
             PresentUILoginScreen(authenticator);
         }
         /// <summary>
-        /// Navigation.PushAsync needs this page to be hosted in a NavigationPage. The authenticator
-        /// page is wrapped in its own NavigationPage.
+        /// The authenticator page is wrapped in its own NavigationPage, so it is shown as a modal
+        /// page: a NavigationPage cannot be pushed onto this page's navigation stack.
         /// </summary>
-        void PresentUILoginScreen(OAuth2Authenticator authenticator)
+        async void PresentUILoginScreen(OAuth2Authenticator authenticator)
         {
             var page = new NavigationPage(
                 new AuthenticatorPage { Authenticator = authenticator });
 
-            Navigation.PushAsync(page);
+            await Navigation.PushModalAsync(page);
         }  
 
 

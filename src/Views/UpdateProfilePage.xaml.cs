@@ -26,7 +26,8 @@ namespace ZenlaDor.Views
 
         protected async override void OnAppearing()
         {
-            // The picker and update button are hidden until the province list finishes loading.
+            // The picker and update button are hidden until the province list has loaded, and stay
+            // hidden when it could not load.
             updateProfilePageViewModel.IsBusy = true;
             updateProfilePageViewModel.IsVisible = false;                   
 
@@ -48,7 +49,8 @@ namespace ZenlaDor.Views
 
                     // index tracks each province's position in the picker, so a match on
                     // AppCommonData.id_province_user selects that entry; with no match the picker
-                    // keeps no selection.
+                    // keeps no selection. The items of an earlier appearance are cleared first.
+                    PickerProvi.Items.Clear();
                     foreach (var Item in AllProvinces)
                     {
                         PickerProvi.Items.Add(Item.Name);
@@ -68,12 +70,12 @@ namespace ZenlaDor.Views
             }
             catch (Exception)
             {
-
+                await DisplayAlert("Inconveniente", "Revise su conexion a internet", "ok");
             }
             finally
             {
                 updateProfilePageViewModel.IsBusy = false;
-                updateProfilePageViewModel.IsVisible = true;
+                updateProfilePageViewModel.IsVisible = PickerProvi.Items.Count > 0;
             }
         }
 

@@ -606,7 +606,7 @@ namespace ZenlaDor.Host
 			if (Shown() is AuthenticatorPage sign)
 			{
 				sign.Authenticator.Complete(null);
-				app.MainPage.SendBackButtonPressed();
+				Root().SendBackButtonPressed();
 				return null;
 			}
 			var modals = app.MainPage.Navigation.ModalStack;
@@ -644,7 +644,7 @@ namespace ZenlaDor.Host
 				case AuthenticatorPage sign:
 					// The sign-in ends and its page closes, as the renderer does.
 					sign.Authenticator.Complete(new Account(name, new Dictionary<string, string> { { "access_token", token } }));
-					app.MainPage.SendBackButtonPressed();
+					Root().SendBackButtonPressed();
 					return null;
 				case LoginFacebookPage _:
 					SignInFacebook(name, email, token);

@@ -78,6 +78,8 @@ namespace ZenlaDor.Tests
         void SignUp(string name, string email)
         {
             Assert.StartsWith("== AddProvincePage", Do("signin " + name + " " + email));
+            Assert.Contains("alert: Mensaje: Verifique su conexion los datos introducidos y intentelo denuevo.", Do("tap Continuar"));
+            Do("tap OK");
             Do("pick 1=La Vega");
             Assert.StartsWith("== HomePage", Until("Alerta:", Do("tap Continuar")));
             Assert.Contains(name, Do("menu"));

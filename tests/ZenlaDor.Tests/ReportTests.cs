@@ -51,6 +51,12 @@ namespace ZenlaDor.Tests
                 Assert.Equal("data:image/png;base64,AQIDBA==", (string)report["image_base64"]);
                 Assert.Equal("1", (string)report["user_id"]);
             }
+
+            Do("menu");
+            Do("tap Reporte ciudadano");
+            Do("type 1=Semáforo apagado");
+            Api.StopAsync().Wait();
+            Assert.Contains("alert: Mensaje: Inconveniente al conectarse al servidor", Do("tap Enviar"));
         }
     }
 }

@@ -97,6 +97,11 @@ namespace ZenlaDor.Tests
                 var azua = Data.Table("provinces").Single(p => (string)p["name"] == "Azua")["id"];
                 Assert.Equal((int)azua, (int)Data.Users.Last()["province_id"]);
             }
+            Do("tap Editar Perfil");
+            Api.StopAsync().Wait();
+            Assert.Contains("alert: Mensaje: Verifique su conexion los datos introducidos y intentelo denuevo.", Do("tap Actualizar"));
+            Do("tap OK");
+            Do("back");
             Assert.StartsWith("== WelcomePage", Do("tap Cerrar Sesión"));
         }
     }

@@ -23,5 +23,16 @@ namespace ZenlaDor.Tests
             lock (Data.Sync)
                 Assert.Contains(Data.Users, u => (string)u["province_id"] == "25" && (string)u["email"] == null);
         }
+
+        [Fact]
+        public void AnonymousEntryTellsWhenTheProvinceIsNotFound()
+        {
+            Start();
+            Do("tap Entrar directamente");
+            Do("pick Selecciona tu provincia=Santiago");
+            lock (Data.Sync)
+                Data.Table("provinces").RemoveAll(p => (string)p["name"] == "Santiago");
+            Assert.Contains("alert: Error: Intentelo nuevamente mas tarde", Do("tap Continuar"));
+        }
     }
 }
