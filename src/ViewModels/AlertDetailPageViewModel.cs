@@ -25,6 +25,7 @@ namespace ZenlaDor.ViewModels
         private NavigationServices navigationServices;
         private MiratixApiClient miratixApiClient;
         private AlertModel alert;
+        private DialogService dialogService = new DialogService();
 
         #endregion Variables
 
@@ -244,8 +245,8 @@ namespace ZenlaDor.ViewModels
 
         /// <summary>
         /// FillDetailById is async void, so this try only catches what it throws before its first
-        /// await; later failures never reach the alert, and IsBusy is cleared before the data
-        /// arrives.
+        /// await; later failures are reported by FillDetailById, and IsBusy is cleared before the
+        /// data arrives.
         /// </summary>
         public AlertDetailPageViewModel(Page page, int id) : base(page)
         {
@@ -306,8 +307,8 @@ namespace ZenlaDor.ViewModels
                 var recommendations = (Recommendations)obj;
 
                 // Matches the placeholder entry added when an alert has no recommendations, so
-                // tapping it does nothing.
-                if (recommendations.title.Contains("No existen recomendaciones"))
+                // tapping it does nothing; a recommendation with no title still opens.
+                if (recommendations.title?.Contains("No existen recomendaciones") == true)
                 {
                     return;
                 }
@@ -318,7 +319,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception)
             {
-               
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             }
         }
 
@@ -365,8 +366,8 @@ namespace ZenlaDor.ViewModels
 
 
         /// <summary>
-        /// Any error stops the rest of the fill silently, so later properties keep their previous
-        /// values.
+        /// Any error stops the rest of the fill with a message, so later properties keep their
+        /// previous values.
         /// </summary>
         public async void FillDetailById(int id)
         {
@@ -406,6 +407,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception ex)
             {
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al conectarse al servidor");
             }
         }
 

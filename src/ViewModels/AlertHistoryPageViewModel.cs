@@ -32,6 +32,7 @@ namespace ZenlaDor.ViewModels
 
         MiratixApiClient miratixApiClient;
         NavigationServices navigationServices;
+        DialogService dialogService = new DialogService();
        
 
         RelayCommand<Object> navigationTo;
@@ -80,7 +81,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception e)
             {
-
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             }
         }
 
@@ -236,7 +237,7 @@ namespace ZenlaDor.ViewModels
 
             }catch (Exception e)
             {
-                
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             } finally {
 
                 IsVisible = true;

@@ -55,17 +55,17 @@ namespace ZenlaDor.ViewModels
             this.miratixApiClient = new MiratixApiClient();
             this.dialogService = new DialogService();
             IsVisible = true;
-            // LoadAlerts is async void, so the constructor returns before the alerts arrive and
-            // any exception inside it is swallowed there.
+            // LoadAlerts is not awaited, so the constructor returns before the alerts arrive; it
+            // reports its own failures.
             LoadAlerts();
             ShowMasterPage = new Command(ExecuteShowMasterPage);
         }
 
         /// <summary>
-        /// Chains to the first constructor and then sets the same fields again, so LoadAlerts runs
-        /// twice and two lists are fetched.
+        /// Sets the same fields as the first constructor, loads the alerts once and opens the
+        /// given alert.
         /// </summary>
-        public AlertPageViewModel(Page page, int idAlert) : this(page)
+        public AlertPageViewModel(Page page, int idAlert) : base(page)
         {
             this.idAlert = idAlert;
             Title = "Últimas Alertas";
@@ -75,7 +75,7 @@ namespace ZenlaDor.ViewModels
             IsVisible = true;
             LoadAlerts();
             ShowMasterPage = new Command(ExecuteShowMasterPage);
-            // Navigation starts without waiting for either alert load to finish.
+            // Navigation starts without waiting for the alert load to finish.
             GoToDetailPageByAlert(idAlert);
         }
 
@@ -105,15 +105,15 @@ namespace ZenlaDor.ViewModels
         #region Comandos
 
         /// <summary>
-        /// IsBusy goes false as soon as LoadAlerts returns control, not when the alerts have
-        /// loaded; LoadAlerts resets IsBusy itself in its own finally.
+        /// IsBusy goes false when the alerts have loaded; LoadAlerts also resets IsBusy in its own
+        /// finally.
         /// </summary>
         private async Task ExecuteRefreshCommand()
         {
             IsBusy = true;
             try
             {
-                LoadAlerts();
+                await LoadAlerts();
             }
             catch (Exception)
             {
@@ -146,8 +146,8 @@ namespace ZenlaDor.ViewModels
             get => goToAlertDetailPageCommand ?? (goToAlertDetailPageCommand = new RelayCommand<object>((obj) => ExecuteGoToDetailPage(obj)));
         }
         /// <summary>
-        /// The command parameter must be an AlertModel; anything else fails the cast and is
-        /// silently ignored.
+        /// The command parameter must be an AlertModel; anything else fails the cast and shows a
+        /// message.
         /// </summary>
         private async void ExecuteGoToDetailPage(object obj)
         {
@@ -158,7 +158,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception)
             {
-                
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             }
         }
         public Command GoToAlertPageCommand
@@ -194,7 +194,7 @@ namespace ZenlaDor.ViewModels
         /// Replaces the collection before the connectivity check, so with no connection the list
         /// shows empty rather than the previous alerts.
         /// </summary>
-        private async void LoadAlerts()
+        private async Task LoadAlerts()
         {
             ItemsAlerts = new ObservableCollection<AlertModel>();
             IsVisible = false;
@@ -227,7 +227,7 @@ namespace ZenlaDor.ViewModels
                 else
                 {
                     // A null result from the client adds a single placeholder row; an exception
-                    // leaves the list empty instead.
+                    // shows a message instead.
                     ItemsAlerts.Add(new AlertModel
                     {
                         message = "No hay alertas"
@@ -238,7 +238,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception)
             {
-              
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             }
             finally
             {

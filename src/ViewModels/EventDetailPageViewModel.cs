@@ -16,6 +16,7 @@ namespace ZenlaDor.ViewModels
     {
         private NavigationServices navigationServices;
         private MiratixApiClient miratixApiClient;
+        private DialogService dialogService = new DialogService();
         Command shareCommand;
         string dateOccurre;
         string description;
@@ -32,12 +33,11 @@ namespace ZenlaDor.ViewModels
             this.navigationServices = new NavigationServices();
             this.miratixApiClient = new MiratixApiClient();
             Description = eventObj.Description;
-            // Throws if AlertLevel is null, unlike the id path, which checks for it.
-            LevelName = eventObj.AlertLevel.LevelName;
+            // AlertLevel may be null, as the id path also checks.
+            if(eventObj.AlertLevel!= null) LevelName = eventObj.AlertLevel.LevelName;
             NameEvent = eventObj.Name;
-            // The icon is chosen here from the event's own name, while the id path uses the
-            // event-type name, so the same event can show different icons.
-            ImageEvent = SetImageEvent(eventObj.Name);
+            // The icon is chosen from the event-type name, as in the id path.
+            ImageEvent = SetImageEvent(eventObj.EventTypes?.Name);
             var date = eventObj.DateOcurrence;
             date = date.Date;
             // Formatted with Spanish culture, e.g. "lunes 05 marzo, 2018", and left in lower case,
@@ -156,19 +156,19 @@ namespace ZenlaDor.ViewModels
                     ImageEvent = SetImageEvent(eventModel.EventTypes.Name);
                     var date = eventModel.DateOcurrence;
                     date = date.Date;
-                    // This pattern has two spaces and no comma, unlike the other constructor's
-                    // "dddd dd MMMM, yyyy".
-                    var text = date.ToString("dddd dd MMMM  yyyy", new CultureInfo("es-ES"));
+                    // The same pattern as the other constructor's "dddd dd MMMM, yyyy".
+                    var text = date.ToString("dddd dd MMMM, yyyy", new CultureInfo("es-ES"));
                     if (!string.IsNullOrWhiteSpace(text))
                     {
-                        // Capitalises only the first letter of the weekday, e.g. "lunes 05 marzo
-                        // 2018" becomes "Lunes 05 marzo  2018".
+                        // Capitalises only the first letter of the weekday, e.g. "lunes 05 marzo,
+                        // 2018" becomes "Lunes 05 marzo, 2018".
                         DateOccurre = text[0].ToString().ToUpper() + text.Substring(1);
                     }
                     TypeEventName = eventModel.EventTypes.Name;
             }
             catch (Exception)
             {
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al conectarse al servidor");
             }
         }
 

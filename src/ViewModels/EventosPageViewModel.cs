@@ -58,7 +58,7 @@ namespace ZenlaDor.ViewModels
             {
                 
                 
-                lonData();
+                await lonData();
                
                 
             }
@@ -120,8 +120,8 @@ namespace ZenlaDor.ViewModels
         }
 
         /// <summary>
-        /// obj must be an EventModel; a wrong type or null throws inside the try and navigation is
-        /// silently skipped.
+        /// obj must be an EventModel; a wrong type or null throws inside the try and shows a
+        /// message.
         /// </summary>
         async void ExecuteNavigationToCommand(Object obj)
         {
@@ -133,7 +133,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception e)
             {
-                
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             }
         }
 
@@ -153,10 +153,10 @@ namespace ZenlaDor.ViewModels
         }
 
        /// <summary>
-       /// async void, so callers (the constructor and the refresh command) cannot await it;
-       /// ExecuteRefreshCommand's IsBusy reset can run before this load finishes.
+       /// The constructor does not await it; ExecuteRefreshCommand awaits it, so its IsBusy reset
+       /// runs after this load finishes.
        /// </summary>
-       async void lonData()
+       async Task lonData()
         {
 
             // A fresh collection is assigned first, so the list is emptied even when the
@@ -183,7 +183,7 @@ namespace ZenlaDor.ViewModels
                     foreach (var item in oos)
                     {
                         // Reads EventTypes.Name, so an event without EventTypes throws here and
-                        // the catch ends the loop with the items added so far.
+                        // the catch ends the loop with the items added so far, with a message.
                         item.ImageEvent = SetImageEvent(item.EventTypes.Name);
                         item.Description = setLenghtMessage(item.Description);
                         ItemsHome.Add(item);
@@ -200,7 +200,7 @@ namespace ZenlaDor.ViewModels
                
             }catch (Exception e)
             {
-                
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             } finally {
                 IsBusy = false;
                 IsVisible = true;

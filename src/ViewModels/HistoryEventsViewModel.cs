@@ -31,6 +31,7 @@ namespace ZenlaDor.ViewModels
 
         MiratixApiClient miratixApiClient;
         NavigationServices navigationServices;
+        DialogService dialogService = new DialogService();
 
         RelayCommand<Object> navigationTo;
 
@@ -73,7 +74,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception e)
             {
-                
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             }
         }
 
@@ -222,7 +223,7 @@ namespace ZenlaDor.ViewModels
 
             }catch (Exception e)
             {
-                
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             } finally {
 
                 // Runs on every path, so the list is always made visible again and the command

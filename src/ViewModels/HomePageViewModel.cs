@@ -11,6 +11,7 @@ using GalaSoft.MvvmLight.Command;
 using Plugin.Connectivity;
 using System.Globalization;
 using System.Net.Http;
+using System.Threading.Tasks;
 
 namespace ZenlaDor.ViewModels
 {
@@ -27,15 +28,14 @@ namespace ZenlaDor.ViewModels
                 return refreshCommand ?? (refreshCommand = new Command(ExecuteRefreshCommand));
             }
         }
-        void ExecuteRefreshCommand()
+        async void ExecuteRefreshCommand()
         {
-            // IsBusy is set back to false in finally as soon as loandLastEvets yields at its first
-            // await, not when loading ends.
+            // IsBusy is set back to false in finally once loandLastEvets has finished loading.
             IsBusy = true;
             ItemsHome = new ObservableCollection<HomeTestModel>();
             try
             {
-                loandLastEvets();
+                await loandLastEvets();
             }
             catch (Exception e)
             {
@@ -114,6 +114,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception e)
             {
+                await dialogService.ShowMessage("Message", "Inconveniente al cargar la informacion intentelo de nuevo.");
                 return;
             }
 
@@ -133,10 +134,10 @@ namespace ZenlaDor.ViewModels
         }
 
         /// <summary>
-        /// Async void: callers cannot await this, so the constructor and RefreshCommand return
-        /// before any data arrives and the finally block runs later on completion.
+        /// The constructor does not await this, so it returns before any data arrives; RefreshCommand
+        /// awaits it.
         /// </summary>
-        private async void loandLastEvets()
+        private async Task loandLastEvets()
         {
             IsBusy = true;
             IsVisible = false;
@@ -153,11 +154,10 @@ namespace ZenlaDor.ViewModels
                     return;
                 }
 
-                // The four requests run one after another; the event lookup dereferences
-                // alertList._event before the null check below, so a null alert or null _event
-                // lands in the NullReferenceException handler instead.
+                // The four requests run one after another; with no alert the event is not looked up,
+                // while an alert with a null _event lands in the NullReferenceException handler.
                 Rootobject alertList = await miratixApiClient.GetLastAlert();
-                EventModel eventByAlert = await miratixApiClient.GetEvent(alertList._event.id);
+                EventModel eventByAlert = alertList == null ? null : await miratixApiClient.GetEvent(alertList._event.id);
                 ObservableCollection<Recommendations> recomendation = await miratixApiClient.GetRecommendations();
                 ObservableCollection<Tips> listTip = await miratixApiClient.GetTips();
 
@@ -219,10 +219,9 @@ namespace ZenlaDor.ViewModels
 
                 }
 
-                if (listTip != null)
+                // An empty tip list adds no tip entry.
+                if (listTip != null && listTip.Count > 0)
                 {
-                    // FirstOrDefault returns null on an empty list, which then throws on
-                    // tips.description and shows the placeholder entry.
                     tips = listTip.FirstOrDefault();
                     ItemsHome.Add(new HomeTestModel()
                     {
@@ -236,9 +235,9 @@ namespace ZenlaDor.ViewModels
             }
             catch (NullReferenceException e)
             {
-                // Any null along the way (alert, its event, the event's EventTypes, a
-                // recommendation's event_type, or an empty tip list) replaces whatever was built
-                // so far with a single placeholder entry after those already added.
+                // Any null along the way (the alert's event, the event's EventTypes, or a
+                // recommendation's event_type) adds a single placeholder entry after those already
+                // added.
                 ItemsHome.Add(new HomeTestModel
                 {
                     Description = "No hay Eventos de inicio",
@@ -249,7 +248,8 @@ namespace ZenlaDor.ViewModels
             catch (Exception e)
             {
                 // Other failures (for example network errors from the API client) end the load
-                // silently; IsBusy and IsVisible are still reset by finally.
+                // with a message; IsBusy and IsVisible are still reset by finally.
+                await dialogService.ShowMessage("Message", "Inconveniente al cargar la informacion intentelo de nuevo.");
                 return;
             }
             finally
@@ -271,10 +271,9 @@ namespace ZenlaDor.ViewModels
             {
                 WeatherModel w = await miratixApiClient.GetWeatherByProvince(Convert.ToInt32(AppCommonData.id_province_user));
                 ProvinceName = w.province.Name;
-                // Remove(2) keeps only the first two characters, so "27.4" gives "27°"; a
-                // single-digit string throws ArgumentOutOfRangeException and a non-numeric one
-                // FormatException.
-                Tempi = Convert.ToInt32(w.tempi.Remove(2)) + "°";
+                // The whole degrees before the decimal point, so "27.4" gives "27°" and "5.3" "5°"; a
+                // non-numeric string throws FormatException.
+                Tempi = Convert.ToInt32(w.tempi.Split('.')[0]) + "°";
                 WeatherDescription = w.description;
                 // Spanish long date, e.g. "lunes 05 marzo  2018"; the next step capitalises the
                 // first letter to "Lunes ...".

@@ -54,6 +54,13 @@ namespace ZenlaDor.Tests
 
             Do("tap Vaguada frontal del norte");
             Assert.StartsWith("== EventDetailPage", Until("Un frente frío y su vaguada"));
+
+            // The alert is withdrawn from the server after the home page listed it.
+            Do("back");
+            Do("back");
+            lock (Data.Sync)
+                Data.Table("alerts").RemoveAll(a => (int)a["id"] == 8);
+            Assert.Contains("alert: Mensaje: Inconveniente al conectarse al servidor [OK]", Do("tap Alerta: Vaguada frontal"));
         }
 
         [Fact]

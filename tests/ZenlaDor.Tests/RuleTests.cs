@@ -120,13 +120,13 @@ namespace ZenlaDor.Tests
         }
 
         [Fact]
-        public void HomePlaceholderOnMissingAlert()
+        public void HomeWithoutAlert()
         {
             lock (Data.Sync)
                 Data.Table("alerts").Clear();
 
             var screen = EnterAnonymous();
-            Assert.Contains("row: ic_error.png | No hay | No hay Eventos de inicio", screen);
+            Assert.Contains("row: ic_tips_information.png | Tips: Agua potable", screen);
             Assert.DoesNotContain("Alerta:", screen);
         }
 
