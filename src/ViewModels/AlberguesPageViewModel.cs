@@ -30,6 +30,7 @@ namespace ZenlaDor.ViewModels
             Title = "Albergues";
             miratixApiClient = new Services.MiratixApiClient();
             navigationServices = new NavigationServices();
+            dialogService = new DialogService();
             LondAlbergues();
             // The search uses SearchText, not this argument, so at construction it lists
             // everything on the cached path and nothing on iOS until SearchText is set.
@@ -117,6 +118,7 @@ namespace ZenlaDor.ViewModels
                         var alberguesBack = await albergues.Content.ReadAsStringAsync();
                         List<AlberguesModel> listAlbergue = JsonConvert.DeserializeObject<List<AlberguesModel>>(alberguesBack);
                         AlberguesItems.Clear();
+                        IsFilterActive = true;
                         if (AlberguesItems != null)
                         {
                             foreach (var item in listAlbergue)
@@ -145,9 +147,9 @@ namespace ZenlaDor.ViewModels
                 else
                 {
                     List<AlberguesModel> ListAlbergues = await cache.GetObject<List<AlberguesModel>>("albergues");
-                    // Only the cached path marks the filter as active; the iOS path leaves the
-                    // flag unchanged.
-                    IsFilterActive = true;
+                    // The filter is active only with a province to search for; without one the
+                    // whole cached list shows and paging goes on.
+                    IsFilterActive = !string.IsNullOrWhiteSpace(SearchText);
                     AlberguesItems.Clear();
                     if (!string.IsNullOrWhiteSpace(SearchText))
                     {
@@ -233,7 +235,7 @@ namespace ZenlaDor.ViewModels
         /// <summary>
         /// Loads the first page of shelters, then reads the paging headers. Missing "Link" or
         /// "Total" headers throw after the items are already shown, so NextPage and TotalData keep
-        /// their old values.
+        /// their old values; any failure is told to the user.
         /// </summary>
         private async void LondAlbergues()
         {
@@ -256,12 +258,12 @@ namespace ZenlaDor.ViewModels
                 var total=albergues.Headers.GetValues("Total").ElementAt(0);
                 TotalData = Convert.ToInt32(total);
                 // The Link header is split into entries of the form url>; rel="next"; removing "<"
-                // and then the last 10 characters of the "next" entry leaves the bare url.
+                // and cutting the "next" entry at its '>' leaves the bare url.
                 foreach (var item in test.Replace("<", "").Split(','))
                 {
                     if (item.Contains("next"))
                     {
-                        var nextLink = item.Substring(0, item.Length - 10);
+                        var nextLink = item.Split('>')[0].Trim();
                         NextPage=nextLink;
                     }
 
@@ -271,6 +273,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception)
             {
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             }
             finally
             {

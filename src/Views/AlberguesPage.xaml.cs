@@ -41,6 +41,7 @@ namespace ZenlaDor.Views
             try
             {
                 var listProvinces = await miratixApiClient.GetProvinces();
+                PickerProvice.Items.Clear();
 
                 if (listProvinces == null || listProvinces.Count == 0)
                 {
@@ -83,11 +84,14 @@ namespace ZenlaDor.Views
 
 
              // Prefetch once the visible item is within 10 of the end. For example, with 30 items
-             // the last index is 29, so showing item 19 starts loading the next page.
-             if (itemIndex + 10 >= lastItemIndex && !alberguesPageViewModel.IsFilterActive)
+             // the last index is 29, so showing item 19 starts loading the next page, unless a
+             // page is already loading or the last page is in.
+             if (itemIndex + 10 >= lastItemIndex && !alberguesPageViewModel.IsFilterActive && !alberguesPageViewModel.IsLoadingIncrementally && alberguesPageViewModel.NextPage != null)
             {
                 alberguesPageViewModel.IsLoadingIncrementally = true;
 
+                try
+                {
                 var nextData =  await miratixApiClient.GetSafe_locations(alberguesPageViewModel.NextPage);
 
                 var dataContent = await nextData.Content.ReadAsStringAsync();
@@ -109,6 +113,8 @@ namespace ZenlaDor.Views
 
                     alberguesPageViewModel.IsLoadingIncrementally = false;
 
+                   // No Link header or no next entry: the last page is in.
+                   alberguesPageViewModel.NextPage = null;
                    var headerlK = nextData.Headers.GetValues("Link").ElementAt(0);
 
 
@@ -122,9 +128,9 @@ namespace ZenlaDor.Views
                         if (item.Contains("rel=\"next\""))
                         {
 
-                           // Dropping the last 10 characters of the entry marked rel="next" leaves
-                           // the text used as the next page address.
-                           var nextPage = item.Substring(0, item.Length - 10);
+                           // The entry marked rel="next" holds the next page address up to its
+                           // closing '>'.
+                           var nextPage = item.Split('>')[0].Trim();
 
                             alberguesPageViewModel.NextPage = nextPage;
 
@@ -134,6 +140,10 @@ namespace ZenlaDor.Views
 
 
 
+                }
+                }
+                catch (Exception)
+                {
                 }
                 // Clearing the flag hides the footer spinner.
                 alberguesPageViewModel.IsLoadingIncrementally = false;

@@ -231,7 +231,7 @@ namespace ZenlaDor.Views
 
                     // ElementAt(0) throws if the header has no values, and GetValues throws if
                     // there is no Link header. Either case ends the whole load in the catch below,
-                    // keeping only page 1 and drawing no pins.
+                    // keeping only page 1, drawing no pins and telling the user.
                     string links = albergues.Headers.GetValues("Link").ElementAt(0); ;
                     char[] delimiterChars = { ',' };
 
@@ -270,8 +270,7 @@ namespace ZenlaDor.Views
                             loandAllPins();
                             // The check comes after the page is added and the pins are drawn.
                             // Switching to the list therefore stops the loop only at the next page
-                            // boundary, and only on iOS. The other branch never reads
-                            // StopLoandData.
+                            // boundary; the other branch checks StopLoandData the same way.
                             if (StopLoandData)
                                 break;
 
@@ -295,6 +294,8 @@ namespace ZenlaDor.Views
                             // out the map updates on this platform.
                             await Task.Delay(2000);
                             loandAllPins();
+                            if (StopLoandData)
+                                break;
                         }
                     }
                     
@@ -302,6 +303,7 @@ namespace ZenlaDor.Views
                 }
                 catch (Exception err)
                 {
+                    await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
                 }
         }
 

@@ -56,8 +56,27 @@ namespace ZenlaDor.Tests
             Open();
             // The first ten rows appear, and their ItemAppearing loads the next page.
             Assert.Equal(Shelters().Take(20), Rows(Do("tap Listado")));
+            var shown = Shelters().Take(20).ToList();
+            var azua = Shelters(2);
+            // The server is gone: searching with no province shows the rows again and the next
+            // page fails without ending the app; the search by province still works.
+            Api.StopAsync().Wait();
+            var screen = Do("tap ic_lupa_white.png");
+            Assert.DoesNotContain("app error", screen);
+            Assert.Equal(shown, Rows(screen));
             Do("pick Buscar por provincias=Azua");
-            Assert.Equal(Shelters(2), Rows(Do("tap ic_lupa_white.png")));
+            Assert.Equal(azua, Rows(Do("tap ic_lupa_white.png")));
+        }
+
+        [Fact]
+        public void ListLoadsTheLastPageOnce()
+        {
+            lock (Data.Sync)
+                Data.Table("safe_locations").RemoveRange(15, Data.Table("safe_locations").Count - 15);
+            Open();
+            Assert.Equal(Shelters(), Rows(Do("tap Listado")));
+            // Searching with no province shows every row again; the last page is not fetched again.
+            Assert.Equal(Shelters(), Rows(Do("tap ic_lupa_white.png")));
         }
 
         [Fact]
