@@ -270,7 +270,8 @@ namespace ZenlaDor.Views
                             loandAllPins();
                             // The check comes after the page is added and the pins are drawn.
                             // Switching to the list therefore stops the loop only at the next page
-                            // boundary; the other branch checks StopLoandData the same way.
+                            // boundary; the other branch checks StopLoandData after its delay,
+                            // before it draws.
                             if (StopLoandData)
                                 break;
 
@@ -293,9 +294,9 @@ namespace ZenlaDor.Views
                             // Each page waits two seconds before its pins are drawn, which spaces
                             // out the map updates on this platform.
                             await Task.Delay(2000);
-                            loandAllPins();
                             if (StopLoandData)
                                 break;
+                            loandAllPins();
                         }
                     }
                     
