@@ -73,9 +73,8 @@ namespace ZenlaDor.ViewModels
             {
                 if (text.Length > MAXSIZE)
                 {
-                    // The replacement removes the literal two characters "/n", not newline
-                    // characters.
-                    return text.Substring(0, MAXSIZE).Trim().Replace("/n", "").Trim() + " ...";
+                    // Line breaks become spaces, so the message shows on one line.
+                    return text.Substring(0, MAXSIZE).Trim().Replace("\n", " ").Trim() + " ...";
                 }
                 return text + " ...";
             }

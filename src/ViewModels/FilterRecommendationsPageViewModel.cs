@@ -84,8 +84,7 @@ namespace ZenlaDor.ViewModels
 
             }catch (Exception e)
             {
-                // Unlike the other view models, errors here are rethrown to the command caller.
-                throw;
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             }
         }
 

@@ -18,6 +18,7 @@ namespace ZenlaDor.ViewModels
 
         public MapTracyectoriaViewModel(Page page) : base(page)
         {
+            miratixApiClient = new MiratixApiClient();
 
         }
 

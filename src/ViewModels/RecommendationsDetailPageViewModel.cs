@@ -146,7 +146,7 @@ namespace ZenlaDor.ViewModels
             try
             {
                 // Takes an empty path and the id; a null result throws on the next property
-                // access, and the catch leaves the fields empty.
+                // access, and the catch leaves the fields empty and shows a message.
                 var recomendationresult=await miratixApiClient.GetRecommendation("",id);
                 var recomendation = recomendationresult;
                 Titles= recomendation.title;
@@ -158,7 +158,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception)
             {
-
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al conectarse al servidor");
             }
             finally
             {

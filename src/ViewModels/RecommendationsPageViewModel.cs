@@ -124,17 +124,17 @@ namespace ZenlaDor.ViewModels
                     foreach (var item in response)
                     {
                         // Only items whose event_relation contains "durante", case-insensitively,
-                        // are listed; a null event_relation throws and the remaining items are
-                        // dropped.
-                        if (item.event_relation.ToLower().Contains("durante"))
+                        // are listed, and a null one is skipped; a null title or event type leaves
+                        // just " ..." for that text.
+                        if (item.event_relation?.ToLower().Contains("durante") == true)
                         {
                             // Title is cut to 20 characters and description to 40, each followed
                             // by " ..."; a 50-character title becomes its first 20 characters plus
                             // " ...", and a 5-character one keeps all 5 plus " ...".
                             ItemsRecommen.Add(new RecommendationTestModel()
                             {
-                                TitleRecomm = item.title.Substring(0, Math.Min(20, item.title.Length)) + " ...",
-                                DescriptionRecomm = item.event_type.Description.Substring(0, Math.Min(40, item.event_type.Description.Length)) + " ...",
+                                TitleRecomm = item.title?.Substring(0, Math.Min(20, item.title.Length)) + " ...",
+                                DescriptionRecomm = item.event_type?.Description?.Substring(0, Math.Min(40, item.event_type.Description.Length)) + " ...",
                                 ID = item.id
                             });
                         }

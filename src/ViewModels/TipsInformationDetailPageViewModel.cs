@@ -31,8 +31,8 @@ namespace ZenlaDor.ViewModels
             navigationServices = new NavigationServices();
         }
         /// <summary>
-        /// SetTipsDetailsById is async void, so the properties fill in after construction and any
-        /// failure leaves them unset.
+        /// SetTipsDetailsById is async void, so the properties fill in after construction; a failure
+        /// leaves them unset and shows a message.
         /// </summary>
         public TipsInformationDetailPageViewModel(Page page, int id) : base(page)
         {
@@ -134,7 +134,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception ex)
             {
-
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al conectarse al servidor");
             }
         }
     }

@@ -38,8 +38,7 @@ namespace ZenlaDor.ViewModels
         }
 
         /// <summary>
-        /// LoadData is async void and not awaited, so IsBusy resets right away rather than when
-        /// loading ends, and its exceptions never reach this catch.
+        /// IsBusy stays set until LoadData has ended.
         /// </summary>
         async Task ExecuteRefreshCommand()
         {
@@ -49,7 +48,7 @@ namespace ZenlaDor.ViewModels
 
             try
             {
-                LoadData();
+                await LoadData();
             }
             catch (Exception ex)
             {
@@ -116,9 +115,11 @@ namespace ZenlaDor.ViewModels
         /// <summary>
         /// A null or empty response shows a single "no hay tips" placeholder with the default id 0.
         /// </summary>
-        private async void LoadData()
+        private async Task LoadData()
         {
-            ItemsTipsInform = new ObservableCollection<Tips>();
+            // Each load fills its own collection, so an earlier load that ends later adds nothing
+            // to the list shown.
+            var items = ItemsTipsInform = new ObservableCollection<Tips>();
 
             try
             {
@@ -126,26 +127,25 @@ namespace ZenlaDor.ViewModels
 
                 if (response == null || response.Count == 0)
                 {
-                    ItemsTipsInform.Add(new Tips() { name = "no hay tips" });
+                    items.Add(new Tips() { name = "no hay tips" });
                     return;
                 }
                 foreach (var item in response)
                 {
                     // Titles and descriptions are shortened by the helpers, then the description
-                    // is trimmed and the literal text "/n" is removed; real newline characters are
-                    // kept.
-                    ItemsTipsInform.Add(new Tips()
+                    // is trimmed and its line breaks become spaces.
+                    items.Add(new Tips()
                     {
                         id = item.id,
                         name = setLenghtTitle(item.name),
-                        description = setLenghtMessage(item.description).Trim().Replace("/n", "")
+                        description = setLenghtMessage(item.description).Trim().Replace("\n", " ")
 
                     });
                 }
             }
             catch (Exception ex)
             {
-
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             }
         }
     }

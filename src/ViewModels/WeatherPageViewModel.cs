@@ -187,7 +187,7 @@ namespace ZenlaDor.ViewModels
                 if (listWeather != null)
                 {
                     Humid = listWeather.humi;
-                    var temp = Convert.ToDouble(listWeather.tempi.Trim());
+                    var temp = Convert.ToDouble(listWeather.tempi.Trim(), CultureInfo.InvariantCulture);
                     Temperatura = (Math.Round(temp, 0)).ToString();
                     NameProvince = listWeather.province.Name;
                     Description = listWeather.description;
@@ -204,6 +204,7 @@ namespace ZenlaDor.ViewModels
             }
             catch (Exception)
             {
+                await dialogService.ShowMessage("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.");
             }
             finally
             {

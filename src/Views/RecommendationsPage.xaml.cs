@@ -27,8 +27,8 @@ namespace ZenlaDor.Views
         }
         
         /// <summary>
-        /// Async void event handler; any exception from the fetch or the filters is swallowed by
-        /// the empty catch, leaving the list unchanged.
+        /// Async void event handler; when the fetch fails the list is left unchanged and a message
+        /// is shown.
         /// </summary>
         private async void SegmentedControl_OnValueChanged(object sender, EventArgs e)
         {
@@ -79,6 +79,7 @@ namespace ZenlaDor.Views
             }
             catch (Exception)
             {
+                await DisplayAlert("Mensaje", "Inconveniente al cargar la informacion intentelo de nuevo.", "OK");
             }
 
         }
@@ -88,9 +89,9 @@ namespace ZenlaDor.Views
             var textoAnteriores = new ObservableCollection<Recommendations>();
             foreach (var item in recommendationses)
             {
-                // Case-insensitive substring match on event_relation; a null event_relation throws
-                // and ends up in the catch above.
-                if (item.event_relation.ToLower().Contains("antes"))
+                // Case-insensitive substring match on event_relation; a null event_relation is
+                // skipped.
+                if (item.event_relation?.ToLower().Contains("antes") == true)
                 {
 
                     textoAnteriores.Add(item);
@@ -105,7 +106,7 @@ namespace ZenlaDor.Views
             var textoAnteriores = new ObservableCollection<Recommendations>();
             foreach (var item in recommendationses)
             {
-                if (item.event_relation.ToLower().Contains("durante"))
+                if (item.event_relation?.ToLower().Contains("durante") == true)
                 {
 
                     textoAnteriores.Add(item);
@@ -121,7 +122,7 @@ namespace ZenlaDor.Views
             {
                 // Matches only the unaccented spelling, so a value written with an accented "é"
                 // would not be listed here.
-                if (item.event_relation.ToLower().Contains("despues"))
+                if (item.event_relation?.ToLower().Contains("despues") == true)
                 {
                     textoAnteriores.Add(item);
                 }

@@ -30,6 +30,8 @@ namespace ZenlaDor.Tests
         [Fact]
         public void Weather()
         {
+            // A phone in Spanish writes a decimal comma; the server's "31.5" is still 31.5.
+            CultureInfo.CurrentCulture = new CultureInfo("es-ES");
             var screen = Open("Estado del tiempo");
             var date = DateTime.Now.ToString("dddd dd MMMM  yyyy", new CultureInfo("es-ES"));
             Assert.Contains("  Santiago\n  32\n  °\n  " + char.ToUpper(date[0]) + date.Substring(1), screen);
@@ -54,6 +56,9 @@ namespace ZenlaDor.Tests
             Assert.Contains("share: ", Do("tap Compartir"));
             Do("back");
             Assert.StartsWith("== FilterRecommendationsPage", Do("tap ic_lupa_white.png"));
+            // The server is out when the filter runs.
+            Api.StopAsync().Wait();
+            Assert.Contains("alert: Mensaje: Inconveniente al cargar la informacion intentelo de nuevo.", Do("tap Buscar"));
         }
 
         [Fact]
