@@ -2,6 +2,7 @@
 #pragma warning disable 114 // new keyword hiding
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -61,7 +62,7 @@ namespace ZenlaDor.Views
                         {
                             Pin = new Pin
                             {
-                                Position = new Position(Convert.ToDouble(args.lat), Convert.ToDouble(args.lng)),
+                                Position = new Position(Convert.ToDouble(args.lat, CultureInfo.InvariantCulture), Convert.ToDouble(args.lng, CultureInfo.InvariantCulture)),
                                 Label = args.name,
                                 Address = args.address1
                             },
@@ -72,7 +73,7 @@ namespace ZenlaDor.Views
 
                         double zoomlevel = 13;
                         double latlongdegrees = 360 / (Math.Pow(2, zoomlevel));
-                        MyMap.MoveToRegion(new MapSpan(new Position(Convert.ToDouble(args.lat), Convert.ToDouble(args.lng)), latlongdegrees, latlongdegrees));
+                        MyMap.MoveToRegion(new MapSpan(new Position(Convert.ToDouble(args.lat, CultureInfo.InvariantCulture), Convert.ToDouble(args.lng, CultureInfo.InvariantCulture)), latlongdegrees, latlongdegrees));
 
                     } catch (Exception) {
                     }
@@ -120,7 +121,7 @@ namespace ZenlaDor.Views
                         {
                             Pin = new Pin
                             {
-                                Position = new Position(Convert.ToDouble(item.lat), Convert.ToDouble(item.lng)),
+                                Position = new Position(Convert.ToDouble(item.lat, CultureInfo.InvariantCulture), Convert.ToDouble(item.lng, CultureInfo.InvariantCulture)),
                                 Label = item.name,
                                 Address = item.address1
 
@@ -150,7 +151,7 @@ namespace ZenlaDor.Views
                         {
                             Pin = new Pin
                             {
-                                Position = new Position(Convert.ToDouble(item.lat), Convert.ToDouble(item.lng)),
+                                Position = new Position(Convert.ToDouble(item.lat, CultureInfo.InvariantCulture), Convert.ToDouble(item.lng, CultureInfo.InvariantCulture)),
                                 Label = item.name,
                                 Address = item.address1
 
@@ -189,7 +190,7 @@ namespace ZenlaDor.Views
                     {
                         Pin = new Pin
                         {
-                            Position = new Position(Convert.ToDouble(item.lat), Convert.ToDouble(item.lng)),
+                            Position = new Position(Convert.ToDouble(item.lat, CultureInfo.InvariantCulture), Convert.ToDouble(item.lng, CultureInfo.InvariantCulture)),
                             Label = item.name,
                             Address = item.address1
 
@@ -202,7 +203,7 @@ namespace ZenlaDor.Views
                     if (Math.Abs(lastPositon.Latitude) <= TOLERANCE)
                     {
                         // Each Position takes lat as its first argument and lng as its second.
-                        lastPositon = new Position(Convert.ToDouble(item.lat), Convert.ToDouble(item.lng));
+                        lastPositon = new Position(Convert.ToDouble(item.lat, CultureInfo.InvariantCulture), Convert.ToDouble(item.lng, CultureInfo.InvariantCulture));
                         MyMap.MoveToRegion(new MapSpan(lastPositon, latlongdegrees, latlongdegrees));
                     }
 

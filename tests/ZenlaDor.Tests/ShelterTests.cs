@@ -82,6 +82,8 @@ namespace ZenlaDor.Tests
         [Fact]
         public void TappedShelterShowsItsPin()
         {
+            // A phone in Spanish writes a decimal comma; the server's "18.4242" is still 18.4242.
+            CultureInfo.CurrentCulture = new CultureInfo("es-ES");
             // The map has drawn every page before the list is opened.
             Until("pin: " + Shelters().Last() + " (", Open());
             Do("tap Listado");
