@@ -769,8 +769,9 @@ namespace ZenlaDor
             }
             catch (Exception e) {
 
-                // Every failure in the lookup or the update ends here. It is reported as a
-                // HockeyApp event with the UTC time and is never retried.
+                // Every failure in the lookup ends here, reported as a HockeyApp event with the UTC
+                // time and never retried. A failed update does not throw; it only leaves
+                // AppCommonData.response_code null.
                 var description = "No se pudo revisar el token ";
 
                 var dic = new Dictionary<string, string>();

@@ -50,9 +50,11 @@ namespace ZenlaDor.Interfaces
 		Task<string> LoginUser([Body] UserModel user);
 
 		/// <summary>
-		/// No HTTP attribute is applied here, so Refit cannot map this method to a request.
+		/// The JSON in data is sent as the body, as it is, to the path in end_point.
 		/// </summary>
-		Task<string> PostForm(string data, string end_point);
+		[Post("{**end_point}")]
+		[Headers("Content-Type: application/json")]
+		Task<string> PostForm([Body] string data, string end_point);
 
 		/// <summary>
 		/// The id is not in the route template, so Refit sends it as a query string parameter.
@@ -61,11 +63,10 @@ namespace ZenlaDor.Interfaces
 		Task<AlberguesModel> GetSafeLocation([AliasAs("id")]int id);
 
 		/// <summary>
-		/// Same route as GetSafeLocation, but returned as an observable of the request message
-		/// instead of a deserialized model.
+		/// Same route as GetSafeLocation, but the first page of the list, returned as an observable.
 		/// </summary>
 		[Get("/safe_locations")]
-		IObservable<HttpRequestMessage> GetSafeLocations([Header("Authorization")]string authorization);
+		IObservable<List<AlberguesModel>> GetSafeLocations([Header("Authorization")]string authorization);
 
 		[Get("/provinces")]
 		Task<List<ProvinceModel>> GetProvinces();

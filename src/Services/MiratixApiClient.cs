@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -55,7 +56,7 @@ namespace ZenlaDor.Services
 			}
 		}
 
-		public IObservable<System.Net.Http.HttpRequestMessage> GetSafeLocations(string authorization)
+		public IObservable<List<AlberguesModel>> GetSafeLocations(string authorization)
 		{
 			try
 			{
@@ -416,6 +417,7 @@ namespace ZenlaDor.Services
 			{
 				client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 				string uri = URL_MIRATIX_API + end_point;
+				AppCommonData.response_code = null;
 				try
 				{
 
@@ -431,6 +433,7 @@ namespace ZenlaDor.Services
 				}
 				catch(Exception ex)
 				{
+					return null;
                 }
 
 
@@ -461,17 +464,18 @@ namespace ZenlaDor.Services
 			using (var client = new HttpClient())
 			{
 				string uri = URL_MIRATIX_API + end_point;
+				AppCommonData.response_code = null;
 				try
 				{
 
 					client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-					response_message = client.PutAsync(uri,
-						new StringContent(data, Encoding.UTF8, "application/json")).Result;
+					response_message = await client.PutAsync(uri,
+						new StringContent(data, Encoding.UTF8, "application/json"));
 
 					if (response_message.Content != null)
 					{
-						 response = response_message.Content.ReadAsStringAsync().Result;
+						 response = await response_message.Content.ReadAsStringAsync();
 					}
 
 
@@ -572,9 +576,9 @@ namespace ZenlaDor.Services
 			return response;
 		}
 
-        public async Task<string> GetWeatherLayer(string end_point)
+        public async Task<byte[]> GetWeatherLayer(string end_point)
         {
-            string response = string.Empty;
+            byte[] response = new byte[0];
 
             using (var client = new HttpClient())
             {
@@ -586,7 +590,7 @@ namespace ZenlaDor.Services
                     HttpResponseMessage response_message = await client.GetAsync(uri);
 
                     if (response_message.Content != null)
-                        response = response_message.Content.ReadAsStringAsync().Result;
+                        response = await response_message.Content.ReadAsByteArrayAsync();
 
                 }
                 catch (Exception ex)
@@ -600,7 +604,7 @@ namespace ZenlaDor.Services
 
         public async Task<HttpResponseMessage> GetSafe_locations(string end_point)
 		{
-			HttpResponseMessage response_message = new HttpResponseMessage();
+			HttpResponseMessage response_message = null;
 
 			using (var client = new HttpClient())
 			{
@@ -628,7 +632,7 @@ namespace ZenlaDor.Services
 			using (var client = new HttpClient()) 
 			{
 				string uri = "http://maps.googleapis.com/maps/api/geocode/json?" +
-                         "latlng=" + lati + "," + longi + "&"
+                         "latlng=" + lati.ToString(CultureInfo.InvariantCulture) + "," + longi.ToString(CultureInfo.InvariantCulture) + "&"
 						 + "sensor=true";
 				try
 				{

@@ -30,13 +30,13 @@ namespace ZenlaDor.ViewModels
 
             // The radar animation is requested for a fixed centre, a 200 radius and 300x500
             // pixels, with 5 frames.
-            string streamerImageMap = await  miratixApiClient
+            byte[] streamerImageMap = await  miratixApiClient
                 .GetWeatherLayer("http://api.wunderground.com/api/YOUR_API_KEY/animatedradar/image.gif?centerlat=18.4866667&centerlon=-69.8944999&newmaps=1&radius=200&width=300&height=500&rainsnow=1&smooth=1&timelabel=1&timelabel.y=10&num=5&delay=50");
 
 
 
 
-            // The buffer is only as long as the returned string and is filled with zeros.
+            // The buffer is only as long as the returned image and is filled with zeros.
             var stream = new MemoryStream(new byte[streamerImageMap.Length]);
 
         }

@@ -1,5 +1,13 @@
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Reactive.Linq;
+using Refit;
 using Xunit;
+using ZenlaDor.Interfaces;
 using ZenlaDor.Services;
 
 namespace ZenlaDor.Tests
@@ -34,6 +42,37 @@ namespace ZenlaDor.Tests
             Assert.Null(client.GetLastAlert().Result);
             Assert.Null(client.GetRecommendations().Result);
             Assert.Equal("", client.Get("/tips").Result);
+            Assert.Null(client.GetSafe_locations(AppCommonData.UrlMiratixApi + "/safe_locations").Result);
+            client.Put("{\"device\":\"t\"}", "/users/1").Wait();
+            Assert.Null(AppCommonData.response_code);
+            Assert.Null(client.PostReport("{\"description\":\"Arbol caido\"}", "/reports").Result);
+        }
+
+        [Fact]
+        public void RequestsAndAnswersKeepTheirForm()
+        {
+            AppCommonData.UrlMiratixApi = ApiUrl;
+            var client = new MiratixApiClient();
+            var api = RestService.For<IMiratixApiClient>(ApiUrl, new RefitSettings(new NewtonsoftJsonContentSerializer()));
+            Assert.Contains("\"auth_token\"", api.PostForm("{\"user\":{\"email\":\"eva@example.com\",\"province_id\":2}}", "/signup").Result);
+            Assert.Equal("Liceo Francisco del Rosario Sánchez", client.GetSafeLocations(null).Wait()[0].name);
+            Assert.Equal(new HttpClient().GetByteArrayAsync(ApiUrl + "/mapa_clima.gif").Result, client.GetWeatherLayer(ApiUrl + "/mapa_clima.gif").Result);
+
+            // The geocoding request, caught by a proxy, under a culture that writes 18,5.
+            var proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            var (culture, system) = (CultureInfo.CurrentCulture, HttpClient.DefaultProxy);
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
+            CultureInfo.CurrentCulture = new CultureInfo("es-ES");
+            var call = client.GetLocationByGoogle(18.5, -69.9);
+            CultureInfo.CurrentCulture = culture;
+            string request;
+            using (var socket = proxy.AcceptTcpClient())
+                request = new StreamReader(socket.GetStream()).ReadLine();
+            proxy.Stop();
+            call.Wait();
+            HttpClient.DefaultProxy = system;
+            Assert.Contains("latlng=18.5,-69.9&", request);
         }
     }
 }
