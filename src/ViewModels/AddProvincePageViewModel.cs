@@ -3,6 +3,7 @@ namespace ZenlaDor.ViewModels
 	using ZenlaDor.Models;
 	using ZenlaDor.Services;
 	using ZenlaDor.Views;
+	using Akavache;
 	using Newtonsoft.Json;
 	using Newtonsoft.Json.Linq;
 	using Plugin.Connectivity;
@@ -89,24 +90,24 @@ namespace ZenlaDor.ViewModels
 					// typeAccount selects the provider: 0 is Facebook, 1 is Google and 2 is
 					// Twitter. Any other value falls through the switch and nothing is
 					// registered; a missing key ends in the catch, which tells the user.
-					var type = await Akavache.JsonSerializationMixin.GetObject<int>(Akavache.BlobCache.Secure, "typeAccount");
+					var type = await BlobCache.Secure.GetObject<int>("typeAccount");
 
 					// Each case reads the profile saved under its own LocalMachine key and runs
 					// the matching registration.
 					switch (type)
 					{
 						case 0:
-							var FacebookProfilData = await Akavache.JsonSerializationMixin.GetObject<FacebookResponse>(Akavache.BlobCache.LocalMachine, "FacebookProfilData");
+							var FacebookProfilData = await BlobCache.LocalMachine.GetObject<FacebookResponse>("FacebookProfilData");
 							await RegisterUserWithDataFromFacebook(FacebookProfilData);
 							break;
 
 						case 1:
-							var GoogleProfilData = await Akavache.JsonSerializationMixin.GetObject<GoogleResponse>(Akavache.BlobCache.LocalMachine, "GoogleProfilData");
+							var GoogleProfilData = await BlobCache.LocalMachine.GetObject<GoogleResponse>("GoogleProfilData");
 							await RegisterUserWithDataFromGooglek(GoogleProfilData);
 							break;
 
 						case 2:
-							var twiterProfilData = await Akavache.JsonSerializationMixin.GetObject<TwiterResponse>(Akavache.BlobCache.LocalMachine, "TwiterProfilData");
+							var twiterProfilData = await BlobCache.LocalMachine.GetObject<TwiterResponse>("TwiterProfilData");
 							await RegisterUserWithDataFromTwiter(twiterProfilData);
 							break;
 
@@ -183,8 +184,8 @@ namespace ZenlaDor.ViewModels
 						// The credentials are stored before the profile so the same User/Password
 						// pair can be reused to sign in later. The Twitter keys are separate from
 						// the Google and Facebook keys.
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthCredentialTwiter", oUserTwiter);
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.LocalMachine, "IsTwiterUser", true);
+						await BlobCache.Secure.InsertObject("UserAuthCredentialTwiter", oUserTwiter);
+						await BlobCache.LocalMachine.InsertObject("IsTwiterUser", true);
 
 						var Anonimus = new Anonimus
 						{
@@ -203,7 +204,7 @@ namespace ZenlaDor.ViewModels
 
 						};
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthTwiter", Anonimus);
+						await BlobCache.Secure.InsertObject("UserAuthTwiter", Anonimus);
 						AppCommonData.user_mame = twiterProfilData.name;
 						AppCommonData.email_user = twiterProfilData.email;
 						// Value<int> converts the JSON id, so "7" and 7 both give 7. A non-numeric
@@ -225,9 +226,9 @@ namespace ZenlaDor.ViewModels
 						var oUserTwiter = new Dictionary<string, string>();
 						oUserTwiter.Add("User", twiterProfilData.email);
 						oUserTwiter.Add("Password", AppCommonData.TokenSocialRed);
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthCredentialTwiter", oUserTwiter);
+						await BlobCache.Secure.InsertObject("UserAuthCredentialTwiter", oUserTwiter);
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.LocalMachine, "IsTwiterUser", true);
+						await BlobCache.LocalMachine.InsertObject("IsTwiterUser", true);
 						var Anonimus = new Anonimus
 						{
 
@@ -244,7 +245,7 @@ namespace ZenlaDor.ViewModels
 
 						};
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthTwiter", Anonimus);
+						await BlobCache.Secure.InsertObject("UserAuthTwiter", Anonimus);
 						AppCommonData.user_mame = twiterProfilData.name;
 						AppCommonData.email_user = twiterProfilData.email;
 						// Convert.ToInt32 on the string id gives the same number as Value<int> in
@@ -308,9 +309,9 @@ namespace ZenlaDor.ViewModels
 						var oUserGoogle = new Dictionary<string, string>();
 						oUserGoogle.Add("User", googleProfilData.email);
 						oUserGoogle.Add("Password", AppCommonData.TokenSocialRed);
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthCredentialGoogle", oUserGoogle);
+						await BlobCache.Secure.InsertObject("UserAuthCredentialGoogle", oUserGoogle);
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.LocalMachine, "IsGoogleUser", true);
+						await BlobCache.LocalMachine.InsertObject("IsGoogleUser", true);
 						var Anonimus = new Anonimus
 						{
 
@@ -328,7 +329,7 @@ namespace ZenlaDor.ViewModels
 
 						};
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthGoogle", Anonimus);
+						await BlobCache.Secure.InsertObject("UserAuthGoogle", Anonimus);
 						AppCommonData.user_mame = googleProfilData.name;
 						AppCommonData.email_user = googleProfilData.email;
 						AppCommonData.id_province_user = oResponseList[0].Value<int>("id");
@@ -347,9 +348,9 @@ namespace ZenlaDor.ViewModels
 						var oUserGoogle = new Dictionary<string, string>();
 						oUserGoogle.Add("User", googleProfilData.email);
 						oUserGoogle.Add("Password", AppCommonData.TokenSocialRed);
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthCredentialGoogle", oUserGoogle);
+						await BlobCache.Secure.InsertObject("UserAuthCredentialGoogle", oUserGoogle);
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.LocalMachine, "IsGoogleUser", true);
+						await BlobCache.LocalMachine.InsertObject("IsGoogleUser", true);
 
 						var Anonimus = new Anonimus
 						{
@@ -367,7 +368,7 @@ namespace ZenlaDor.ViewModels
 
 						};
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthGoogle", Anonimus);
+						await BlobCache.Secure.InsertObject("UserAuthGoogle", Anonimus);
 						AppCommonData.user_mame = googleProfilData.name;
 						AppCommonData.email_user = googleProfilData.email;
 						AppCommonData.id_province_user = Convert.ToInt32(oResponseList[0].Value<string>("id"));
@@ -428,9 +429,9 @@ namespace ZenlaDor.ViewModels
 						var oUserFb = new Dictionary<string, string>();
 						oUserFb.Add("User", profileFacebookData.Email);
 						oUserFb.Add("Password", AppCommonData.TokenSocialRed);
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthCredentialFacebook", oUserFb);
+						await BlobCache.Secure.InsertObject("UserAuthCredentialFacebook", oUserFb);
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.LocalMachine, "IsFacebookUser", true);
+						await BlobCache.LocalMachine.InsertObject("IsFacebookUser", true);
 						var Anonimus = new Anonimus
 						{
 
@@ -448,7 +449,7 @@ namespace ZenlaDor.ViewModels
 
 						};
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthFacebook", Anonimus);
+						await BlobCache.Secure.InsertObject("UserAuthFacebook", Anonimus);
 						AppCommonData.user_mame = profileFacebookData.Name;
 						AppCommonData.email_user = profileFacebookData.Email;
 						AppCommonData.id_province_user = oResponseList[0].Value<int>("id");
@@ -466,9 +467,9 @@ namespace ZenlaDor.ViewModels
 						var oUserFb = new Dictionary<string, string>();
 						oUserFb.Add("User", profileFacebookData.Email);
 						oUserFb.Add("Password", AppCommonData.TokenSocialRed);
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthCredentialFacebook", oUserFb);
+						await BlobCache.Secure.InsertObject("UserAuthCredentialFacebook", oUserFb);
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.LocalMachine, "IsFacebookUser", true);
+						await BlobCache.LocalMachine.InsertObject("IsFacebookUser", true);
 						var Anonimus = new Anonimus
 						{
 
@@ -485,10 +486,10 @@ namespace ZenlaDor.ViewModels
 
 						};
 
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.Secure, "UserAuthFacebook", Anonimus);
+						await BlobCache.Secure.InsertObject("UserAuthFacebook", Anonimus);
 						// Repeats the IsFacebookUser write above. The stored value stays
 						// true either way.
-						await Akavache.JsonSerializationMixin.InsertObject(Akavache.BlobCache.LocalMachine, "IsFacebookUser", true);
+						await BlobCache.LocalMachine.InsertObject("IsFacebookUser", true);
 						AppCommonData.user_mame = profileFacebookData.Name;
 						AppCommonData.email_user = profileFacebookData.Email;
 						AppCommonData.id_province_user = Convert.ToInt32(oResponseList[0].Value<string>("id"));

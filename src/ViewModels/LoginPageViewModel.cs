@@ -276,7 +276,7 @@ namespace ZenlaDor.ViewModels
                 
                 // The credentials are stored as entered, not in the lower-cased form sent to the
                 // server.
-                await Akavache.LoginMixin.SaveLogin(BlobCache.Secure, Email, Password);
+                await BlobCache.Secure.SaveLogin(Email, Password);
 
 
                 // The session is saved under "UserAuth" with this device's id and the returned
