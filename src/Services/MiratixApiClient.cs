@@ -41,9 +41,8 @@ namespace ZenlaDor.Services
 				}
 				else
 				{
-					var blob = BlobCache.LocalMachine;
 					var req = await apiInterface.GetProvinces();
-					await blob.InsertObject("ProvinceList", req, DateTimeOffset.Now.AddYears(1));
+					await BlobCache.LocalMachine.InsertObject("ProvinceList", req, DateTimeOffset.Now.AddYears(1));
 					listFinal = await BlobCache.LocalMachine.GetObject<List<ProvinceModel>>("ProvinceList");
 				}
 				await BlobCache.LocalMachine.Vacuum();
@@ -73,7 +72,6 @@ namespace ZenlaDor.Services
 
 		public async Task<List<AlertModel>> GetLastFiveAlerts()
 		{
-			string authorization = string.Empty;
 			try
 			{
 				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
@@ -115,8 +113,7 @@ namespace ZenlaDor.Services
             }
 			catch (Exception ex)
 			{
-				AlberguesModel list = new AlberguesModel();
-				return list;
+				return new AlberguesModel();
 				
 
 			}
@@ -125,8 +122,6 @@ namespace ZenlaDor.Services
 		public async Task<ProvinceModel> GetProvince(int idpro)
 		{
 			var dynam = await BlobCache.LocalMachine.GetAllKeys();
-			var blob = BlobCache.LocalMachine;
-			List<ProvinceModel> listFinal = new List<ProvinceModel>();
 			ProvinceModel prov = new ProvinceModel();
 
 			try
@@ -613,8 +608,7 @@ namespace ZenlaDor.Services
 				try
 				{
 					client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-					HttpResponseMessage response_test = await client.GetAsync(uri);
-					response_message = response_test;
+					response_message = await client.GetAsync(uri);
 					
 					
 				}

@@ -28,7 +28,7 @@ namespace ZenlaDor.ViewModels
         public AlberguesPageViewModel(Page page) : base(page)
         {
             Title = "Albergues";
-            miratixApiClient = new Services.MiratixApiClient();
+            miratixApiClient = new MiratixApiClient();
             navigationServices = new NavigationServices();
             dialogService = new DialogService();
             LondAlbergues();

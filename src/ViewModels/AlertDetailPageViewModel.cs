@@ -373,20 +373,18 @@ namespace ZenlaDor.ViewModels
         {
             try
             {
-                alert = new AlertModel();
                 alert = await miratixApiClient.GetAlert(id);
 
                 ImageUrlEvent = AppCommonData.UrlMiratixApi + alert.Image;
                   
                 EventGenerator = alert.Event.Name;
-                var s = EventGenerator;
 
-                EventAlertIcon = setIconForAlert(s);
+                EventAlertIcon = setIconForAlert(EventGenerator);
 
                 // Formats the date in Spanish as weekday, day, month and year, then capitalises
                 // the first letter; for example "lunes 05 marzo  2018" becomes "Lunes 05 marzo
                 // 2018".
-                var FechaInicio = alert.AlertDate.Date.ToString("dddd dd MMMM  yyyy", new System.Globalization.CultureInfo("es-ES"));
+                var FechaInicio = alert.AlertDate.Date.ToString("dddd dd MMMM  yyyy", new CultureInfo("es-ES"));
 
                 if (!string.IsNullOrWhiteSpace(FechaInicio))
                 {

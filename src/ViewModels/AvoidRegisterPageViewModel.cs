@@ -94,7 +94,6 @@ namespace ZenlaDor.ViewModels
                         var stringJson = JsonConvert.SerializeObject(anonimus);
 
                         var result = await miratixApiClient.PostForm(stringJson, "/signup");
-                        var jsonCode = result;
                         // The outcome of the signup is judged from the shared
                         // AppCommonData.response_code, not from the returned string.
                         if (AppCommonData.response_code == null)
@@ -102,7 +101,7 @@ namespace ZenlaDor.ViewModels
                             await dialogService.ShowMessage("Mensaje", "Verifique los datos introducidos.");
                             return;
                         }
-                        var anonimusObj = Newtonsoft.Json.JsonConvert.DeserializeObject<Anonimus>(jsonCode);
+                        var anonimusObj = JsonConvert.DeserializeObject<Anonimus>(result);
                         // province_id comes back as a string and must be numeric after trimming,
                         // or Convert.ToInt32 throws.
                         AppCommonData.id_province_user = System.Convert.ToInt32(anonimusObj.user.province_id.Trim());

@@ -38,8 +38,7 @@ namespace ZenlaDor.ViewModels
             NameEvent = eventObj.Name;
             // The icon is chosen from the event-type name, as in the id path.
             ImageEvent = SetImageEvent(eventObj.EventTypes?.Name);
-            var date = eventObj.DateOcurrence;
-            date = date.Date;
+            var date = eventObj.DateOcurrence.Date;
             // Formatted with Spanish culture, e.g. "lunes 05 marzo, 2018", and left in lower case,
             // unlike the id path.
             DateOccurre = date.ToString("dddd dd MMMM, yyyy", new CultureInfo("es-ES"));
@@ -154,8 +153,7 @@ namespace ZenlaDor.ViewModels
                     if(eventModel.AlertLevel!= null) LevelName = eventModel.AlertLevel.LevelName;
                     NameEvent = eventModel.Name;
                     ImageEvent = SetImageEvent(eventModel.EventTypes.Name);
-                    var date = eventModel.DateOcurrence;
-                    date = date.Date;
+                    var date = eventModel.DateOcurrence.Date;
                     // The same pattern as the other constructor's "dddd dd MMMM, yyyy".
                     var text = date.ToString("dddd dd MMMM, yyyy", new CultureInfo("es-ES"));
                     if (!string.IsNullOrWhiteSpace(text))

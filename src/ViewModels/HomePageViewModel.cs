@@ -269,7 +269,7 @@ namespace ZenlaDor.ViewModels
 
             try
             {
-                WeatherModel w = await miratixApiClient.GetWeatherByProvince(Convert.ToInt32(AppCommonData.id_province_user));
+                WeatherModel w = await miratixApiClient.GetWeatherByProvince(AppCommonData.id_province_user);
                 ProvinceName = w.province.Name;
                 // The whole degrees before the decimal point, so "27.4" gives "27°" and "5.3" "5°"; a
                 // non-numeric string throws FormatException.

@@ -155,7 +155,7 @@ namespace ZenlaDor.ViewModels
                 {
                     // Replacing MainPage drops the login page and its navigation stack, so Back
                     // cannot return here.
-                    Xamarin.Forms.Application.Current.MainPage = new MasterPage();
+                    Application.Current.MainPage = new MasterPage();
                 }
 
 
@@ -258,7 +258,6 @@ namespace ZenlaDor.ViewModels
 
 
 
-                string result = (dataFromRequest);
 
                 // PostForm leaves the code empty when the login fails; the warning ends the login
                 // before anything is parsed or saved.
@@ -270,7 +269,7 @@ namespace ZenlaDor.ViewModels
 
                 // A null or malformed result throws here or on the property reads below, and the
                 // catch ends the login with its message.
-                var ResponseLogin = JsonConvert.DeserializeObject<Anonimus>(result);
+                var ResponseLogin = JsonConvert.DeserializeObject<Anonimus>(dataFromRequest);
 
 
                 

@@ -147,8 +147,7 @@ namespace ZenlaDor.ViewModels
             {
                 // Takes an empty path and the id; a null result throws on the next property
                 // access, and the catch leaves the fields empty and shows a message.
-                var recomendationresult=await miratixApiClient.GetRecommendation("",id);
-                var recomendation = recomendationresult;
+                var recomendation=await miratixApiClient.GetRecommendation("",id);
                 Titles= recomendation.title;
                 Description= recomendation.description;
                 // Prefixes the event name, e.g. event_relation "Sismo" gives "Qué hacer Sismo".

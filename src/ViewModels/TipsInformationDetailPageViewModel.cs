@@ -121,10 +121,9 @@ namespace ZenlaDor.ViewModels
 
             try
             {
-                var response = await miratixApiClient.GetTip("", id);
-                if (response != null)
+                var tips = await miratixApiClient.GetTip("", id);
+                if (tips != null)
                 {
-                    var tips = response;
                     Titles = tips.name;
                     Description = tips.description;
                     // A null image yields just the base address, because string concatenation

@@ -98,7 +98,7 @@ namespace ZenlaDor.ViewModels
                 if (IsAnmymousUserLogin == true)
                 {
                     //Obtenemos los datos del usario que inicio sesion
-                    var anonimo = await BlobCache.Secure.GetObject<Models.Anonimus>("AnonymousUser");
+                    var anonimo = await BlobCache.Secure.GetObject<Anonimus>("AnonymousUser");
 
                     //Obtenemos el id de la entidad selecionada para que sea actualizado el usuario.
                     var responseProvince = await miratixApiClient.GetProviceByName(SelectText);
@@ -125,9 +125,6 @@ namespace ZenlaDor.ViewModels
                     //Actualizamos la entidad seleccionada por meido del ID del usuario anonimo
                     var response = await miratixApiClient.Put(provinceString, "/users/" + anonimo.user.id);
 
-                    //guardamos la respuesta del api.
-                    var responseString = response;
-
                     //Verificamos que los datos no esten vacios y  guardamos localmente el nuevo id de provincia.
                     if (AppCommonData.response_code == null)
                     {
@@ -139,7 +136,7 @@ namespace ZenlaDor.ViewModels
                     }
 
                     //Guardamos en local el id de la provincia que eligio
-                    var userInfoModelData = JsonConvert.DeserializeObject<UserModel>(responseString);
+                    var userInfoModelData = JsonConvert.DeserializeObject<UserModel>(response);
                     // This replaces the cached anonymous profile under the same key. province_id
                     // comes from the province lookup, not from the server response.
                     await BlobCache.Secure.InsertObject("AnonymousUser", new Anonimus()
@@ -169,8 +166,7 @@ namespace ZenlaDor.ViewModels
                 // from the first element of the array that comes back.
                 var responseUserObjectData = await miratixApiClient.PostFormEspecial("/users/by_email", email);
 
-                var responseJson = responseUserObjectData;
-                var responseData = (JArray)JsonConvert.DeserializeObject(responseJson);
+                var responseData = (JArray)JsonConvert.DeserializeObject(responseUserObjectData);
 
 
                 //Obtenemos el id de la entidad selecionada para que sea actualizado el usuario.
@@ -196,9 +192,6 @@ namespace ZenlaDor.ViewModels
                 //Actualizamos la entidad seleccionada por meido del ID del usuario.
                 var response2 = await miratixApiClient.Put(provinceString2, "/users/" + responseData[0].Value<int>("id"));
 
-                //guardamos la respuesta del api.
-                var responseString2 = response2;
-
                 //Verificamos que los datos no esten vacios y guardamos localmente el nuevo id de provincia
                 if (AppCommonData.response_code == null)
                 {
@@ -208,7 +201,7 @@ namespace ZenlaDor.ViewModels
                 }
 
                 //Guardamos en local el id de la provincia que eligio
-                var userInfoModelData2 = JsonConvert.DeserializeObject<UserModel>(responseString2);
+                var userInfoModelData2 = JsonConvert.DeserializeObject<UserModel>(response2);
 
 
                 #region Opciones
@@ -287,7 +280,7 @@ namespace ZenlaDor.ViewModels
                     // These lines are reached only when no early return or exception occurred.
                     responseData = null;
                     provinceJarrayOtrherUser = null;
-                    responseString2 = null;
+                    response2 = null;
                     userInfoModelData2 = null;
                 #endregion
 

@@ -182,7 +182,7 @@ namespace ZenlaDor.ViewModels
                     ItemsWeather.Add(item);
                 }
 
-                var listWeather = await miratixApiClient.GetWeatherByProvince(Convert.ToInt32(AppCommonData.id_province_user));
+                var listWeather = await miratixApiClient.GetWeatherByProvince(AppCommonData.id_province_user);
 
                 if (listWeather != null)
                 {

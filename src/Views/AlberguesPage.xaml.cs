@@ -105,8 +105,7 @@ namespace ZenlaDor.Views
                         alberguesPageViewModel.AlberguesItems.Add(item);
                     }
 
-                    var data3 = Akavache.BlobCache.LocalMachine;
-                    await data3.InsertObject("albergues", alberguesPageViewModel.AlberguesItems.ToList());
+                    await BlobCache.LocalMachine.InsertObject("albergues", alberguesPageViewModel.AlberguesItems.ToList());
 
 
 

@@ -10,7 +10,7 @@ namespace ZenlaDor.Views
         public WelcomePage()
         {
             InitializeComponent();
-            BindingContext = welcomePageViewModel = new ViewModels.WelcomePageViewModel(this);
+            BindingContext = welcomePageViewModel = new WelcomePageViewModel(this);
         }
 
         protected override void OnAppearing()
