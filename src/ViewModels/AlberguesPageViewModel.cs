@@ -108,7 +108,7 @@ namespace ZenlaDor.ViewModels
                 // below fails.
                 AlberguesItems = new ObservableCollection<AlberguesModel>();
                 var cache = BlobCache.LocalMachine;
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
 
                     if (!string.IsNullOrWhiteSpace(SearchText))

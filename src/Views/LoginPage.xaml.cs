@@ -31,7 +31,7 @@ namespace ZenlaDor.Views
         void Entry_Focused(object sender, FocusEventArgs e)
         {
 
-            if(Device.RuntimePlatform != "iOS"){
+            if(Device.RuntimePlatform != Device.iOS){
                 // Keyboard offset heuristic: a third of page width, e.g. 360 wide gives a 120-unit
                 // spacer in the last grid row, so the ScrollView can scroll the focused entry
                 // above the keyboard.
@@ -45,7 +45,7 @@ namespace ZenlaDor.Views
         {
 
             // Hiding collapses the Auto row again, shrinking the scroll area.
-            if (Device.RuntimePlatform != "iOS")
+            if (Device.RuntimePlatform != Device.iOS)
             {
                 BoxViewForceScroll.IsVisible = false;
             }

@@ -24,9 +24,7 @@ namespace ZenlaDor.Views
             int altoIma = 500;
             var htmlWebsiteSource = new HtmlWebViewSource();
             htmlWebsiteSource.Html = string.Empty;
-            // The img width and height attributes use anchoIma and altoIma, while the URL's width
-            // and height are literal strings.
-            htmlWebsiteSource.Html = "<html><body style=\"margin:0px; padding:0px;\"><img src=http://api.wunderground.com/api/YOUR_API_KEY/animatedradar/image.gif?centerlat=18.4866667&centerlon=-70.8944999" + "&newmaps=1&radius=200&width=" + "300" + "&height=" + "500" + "&rainsnow=1&smooth=1&timelabel=1&timelabel.y=10&num=5&delay=50\"" + " width=\"" + anchoIma + "\" height=\"" + altoIma + "\"></body></html>";
+            htmlWebsiteSource.Html = "<html><body style=\"margin:0px; padding:0px;\"><img src=http://api.wunderground.com/api/YOUR_API_KEY/animatedradar/image.gif?centerlat=18.4866667&centerlon=-70.8944999" + "&newmaps=1&radius=200&width=" + anchoIma + "&height=" + altoIma + "&rainsnow=1&smooth=1&timelabel=1&timelabel.y=10&num=5&delay=50\"" + " width=\"" + anchoIma + "\" height=\"" + altoIma + "\"></body></html>";
             // Replaces the WebView source set in XAML.
             ProGif.Source = htmlWebsiteSource;
         }
