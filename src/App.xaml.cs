@@ -159,7 +159,7 @@ namespace ZenlaDor
             try
             {
                 //Revisamos si estamos accesiendo a la cuenta anonima
-                var IsACanonymousUser = await BlobCache.LocalMachine.GetObject<bool>("IsAnmymousUserLogin");
+                var isAnonymousUser = await BlobCache.LocalMachine.GetObject<bool>("IsAnmymousUserLogin");
 
                 bool isFacebookUser = await BlobCache.LocalMachine.GetObject<bool>("IsFacebookUser");
 
@@ -185,7 +185,7 @@ namespace ZenlaDor
                         AppCommonData.Notification_id_alert = null;
                         return;
                     }
-                    else if (IsACanonymousUser)
+                    else if (isAnonymousUser)
                     {
                         this.KeepSessionAnonymousWithIdNotification(AppCommonData.Notification_id_alert);
 
@@ -222,7 +222,7 @@ namespace ZenlaDor
                         AppCommonData.Notification_id_aviso = null;
                         return;
                     }
-                    else if (IsACanonymousUser)
+                    else if (isAnonymousUser)
                     {
                         this.KeepSessionAnonymousWithIdNotificationAviso(AppCommonData.Notification_id_aviso);
 
@@ -246,7 +246,7 @@ namespace ZenlaDor
                 {
                     this.KeepSessionUserAuthTwiter();
                 }
-                else if (IsACanonymousUser)
+                else if (isAnonymousUser)
                 {
                     this.KeepSessionAnonymous();
                 }else if (IsGoogleuser)
@@ -710,8 +710,8 @@ namespace ZenlaDor
 
 
                 //Revisamos si estamos accesiendo a la cuenta anonima
-                var IsACanonymousUser = await BlobCache.LocalMachine.GetObject<bool>("IsAnmymousUserLogin");
-                if (IsACanonymousUser)
+                var isAnonymousUser = await BlobCache.LocalMachine.GetObject<bool>("IsAnmymousUserLogin");
+                if (isAnonymousUser)
                 {
                     var AnonimusUserDB = await BlobCache.Secure.GetObject<Anonimus>("AnonymousUser");
 
@@ -774,12 +774,12 @@ namespace ZenlaDor
                 // AppCommonData.response_code null.
                 var description = "No se pudo revisar el token ";
 
-                var dic = new Dictionary<string, string>();
-                dic.Add("Time", DateTime.UtcNow.ToString());
+                var properties = new Dictionary<string, string>();
+                properties.Add("Time", DateTime.UtcNow.ToString());
 
-                var dic22 = new Dictionary<string, double>();
-                dic22.Add("value", 2.5);
-                HockeyApp.MetricsManager.TrackEvent(description, dic, dic22);
+                var measurements = new Dictionary<string, double>();
+                measurements.Add("value", 2.5);
+                HockeyApp.MetricsManager.TrackEvent(description, properties, measurements);
             }
 
 

@@ -30,12 +30,12 @@ namespace ZenlaDor.Services
 
 		public async Task<List<ProvinceModel>> GetProvinces()
 		{
-			var dynam = await BlobCache.LocalMachine.GetAllKeys();
+			var keys = await BlobCache.LocalMachine.GetAllKeys();
 			List<ProvinceModel> listFinal = new List<ProvinceModel>();
 			try
 			{
 				var apiInterface = RestService.For<IMiratixApiClient>(URL_MIRATIX_API, refitSettings);
-				if (dynam.Contains("ProvinceList"))
+				if (keys.Contains("ProvinceList"))
 				{
 					listFinal = await BlobCache.LocalMachine.GetObject<List<ProvinceModel>>("ProvinceList");
 				}
@@ -121,12 +121,12 @@ namespace ZenlaDor.Services
 
 		public async Task<ProvinceModel> GetProvince(int idpro)
 		{
-			var dynam = await BlobCache.LocalMachine.GetAllKeys();
+			var keys = await BlobCache.LocalMachine.GetAllKeys();
 			ProvinceModel prov = new ProvinceModel();
 
 			try
 			{
-				if (dynam.Contains("ProvinceList"))
+				if (keys.Contains("ProvinceList"))
 				{
 					List<ProvinceModel> list = await BlobCache.LocalMachine.GetObject<List<ProvinceModel>>("ProvinceList");
 					foreach(var item in list )

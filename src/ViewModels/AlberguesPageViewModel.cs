@@ -254,12 +254,12 @@ namespace ZenlaDor.ViewModels
 
                 }
                 await BlobCache.LocalMachine.InsertObject("albergues", listAlbergue);
-                var test = albergues.Headers.GetValues("Link").ElementAt(0);
+                var links = albergues.Headers.GetValues("Link").ElementAt(0);
                 var total=albergues.Headers.GetValues("Total").ElementAt(0);
                 TotalData = Convert.ToInt32(total);
                 // The Link header is split into entries of the form url>; rel="next"; removing "<"
                 // and cutting the "next" entry at its '>' leaves the bare url.
-                foreach (var item in test.Replace("<", "").Split(','))
+                foreach (var item in links.Replace("<", "").Split(','))
                 {
                     if (item.Contains("next"))
                     {

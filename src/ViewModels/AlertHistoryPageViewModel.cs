@@ -251,7 +251,7 @@ namespace ZenlaDor.ViewModels
         /// </summary>
         async Task<int> GetProviceIdByName(string s)
         {
-            int it = 0;
+            int provinceId = 0;
             try
             {
                 string result = await miratixApiClient.GetProviceByName(s);
@@ -259,7 +259,7 @@ namespace ZenlaDor.ViewModels
                 {
                    // Expects a JSON array; an empty array throws on index 0 and the catch leaves
                    // 0.
-                   it = ((JArray)JsonConvert.DeserializeObject(result))[0].Value<int>("id");
+                   provinceId = ((JArray)JsonConvert.DeserializeObject(result))[0].Value<int>("id");
                 }
                
 
@@ -269,7 +269,7 @@ namespace ZenlaDor.ViewModels
 
             }
 
-            return it;
+            return provinceId;
         }
 
         /// <summary>
@@ -278,9 +278,9 @@ namespace ZenlaDor.ViewModels
         /// </summary>
         async Task<string> SetImageEvent(int eventtypeId)
         {
-            var resul = await miratixApiClient.GetEventType("", eventtypeId);
+            var eventType = await miratixApiClient.GetEventType("", eventtypeId);
 
-            switch (resul.Name)
+            switch (eventType.Name)
                 {
                     case "Huracán":
                         return "ic_huracan.png";

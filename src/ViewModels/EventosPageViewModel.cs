@@ -174,13 +174,13 @@ namespace ZenlaDor.ViewModels
                     return;
                 }
 
-                var oos = await miratixApiClient.GetLastFiveEvents();
+                var events = await miratixApiClient.GetLastFiveEvents();
 
                 // A null result shows one placeholder row instead of an empty list; an empty but
                 // non-null result adds nothing.
-                if (oos != null)
+                if (events != null)
                 {
-                    foreach (var item in oos)
+                    foreach (var item in events)
                     {
                         // Reads EventTypes.Name, so an event without EventTypes throws here and
                         // the catch ends the loop with the items added so far, with a message.

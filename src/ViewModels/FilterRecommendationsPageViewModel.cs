@@ -66,7 +66,7 @@ namespace ZenlaDor.ViewModels
 
             try {
 
-                var oos = await miratixApiClient.GetRecommendations();
+                var recommendations = await miratixApiClient.GetRecommendations();
 
                
                 // The date filter is applied only when at least one bound date differs from today;
@@ -75,7 +75,7 @@ namespace ZenlaDor.ViewModels
                 {
                     // FirstOrDefault yields only the first recommendation inside the inclusive
                     // range, or null if none falls in it.
-                    var filterByDate = oos.FirstOrDefault(c => c.recommendation_date.Date >= DateFrom.Date && c.recommendation_date.Date <= DateTo.Date);
+                    var filterByDate = recommendations.FirstOrDefault(c => c.recommendation_date.Date >= DateFrom.Date && c.recommendation_date.Date <= DateTo.Date);
               
                 }
         

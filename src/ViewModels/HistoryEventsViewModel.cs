@@ -235,9 +235,9 @@ namespace ZenlaDor.ViewModels
 
         async Task<string> SetImageEvent(int eventtypeId)
         {
-            var resul = await miratixApiClient.GetEventType("", eventtypeId);
+            var eventType = await miratixApiClient.GetEventType("", eventtypeId);
 
-            switch (resul.Name)
+            switch (eventType.Name)
                 {
                     case "Huracán":
                         return "ic_huracan.png";

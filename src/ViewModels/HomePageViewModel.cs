@@ -156,21 +156,21 @@ namespace ZenlaDor.ViewModels
 
                 // The four requests run one after another; with no alert the event is not looked up,
                 // while an alert with a null _event lands in the NullReferenceException handler.
-                Rootobject alertList = await miratixApiClient.GetLastAlert();
-                EventModel eventByAlert = alertList == null ? null : await miratixApiClient.GetEvent(alertList._event.id);
+                Rootobject lastAlert = await miratixApiClient.GetLastAlert();
+                EventModel eventByAlert = lastAlert == null ? null : await miratixApiClient.GetEvent(lastAlert._event.id);
                 ObservableCollection<Recommendations> recomendation = await miratixApiClient.GetRecommendations();
                 ObservableCollection<Tips> listTip = await miratixApiClient.GetTips();
 
 
-                if (alertList != null)
+                if (lastAlert != null)
                 {
                     ItemsHome.Add(new HomeTestModel()
                     {
 
-                        Description = setLenghtMessage(alertList.message),
+                        Description = setLenghtMessage(lastAlert.message),
                         Imagep = "ic_alert.png",
-                        Titleimage = "Alerta: " + setLenghtTitle(alertList._event.name),
-                        id = alertList.id,
+                        Titleimage = "Alerta: " + setLenghtTitle(lastAlert._event.name),
+                        id = lastAlert.id,
                         OriginPage = "Alert"
                     });
                 }

@@ -212,8 +212,8 @@ namespace ZenlaDor.ViewModels
         /// </summary>
         async void SetDataUser()
         {
-            var apiCopoData = await miratixApiClient.Get("/users");
-            var copObjeResult = JsonConvert.DeserializeObject<List<UserModel>>(apiCopoData);
+            var response = await miratixApiClient.Get("/users");
+            var users = JsonConvert.DeserializeObject<List<UserModel>>(response);
 
         }
 

@@ -41,21 +41,21 @@ namespace ZenlaDor.ViewModels
         {
             try
             {
-                var apiCopoData = await miratixApiClient.Get("/avisos/" + noticeid);
+                var response = await miratixApiClient.Get("/avisos/" + noticeid);
               
                 // Expects a single JSON object; an array or a null body makes the cast fail, and
                 // the connection error message is shown.
-                var copObjeResult = (JObject)JsonConvert.DeserializeObject(apiCopoData);
+                var notice = (JObject)JsonConvert.DeserializeObject(response);
 
                 // Each property raises its own change notification, so the page updates field by
                 // field as they are assigned.
-                TitleNotice = copObjeResult.Value<string>("title");
-                Description= copObjeResult.Value<string>("content");
+                TitleNotice = notice.Value<string>("title");
+                Description= notice.Value<string>("content");
 
                 // The relative image path is joined to the same server base used in the notice
                 // list, so both screens resolve images alike.
-                SourceImageNotice = AppCommonData.UrlMiratixApi + copObjeResult.Value<string>("image");
-                Institution = copObjeResult.Value<string>("institution");
+                SourceImageNotice = AppCommonData.UrlMiratixApi + notice.Value<string>("image");
+                Institution = notice.Value<string>("institution");
             }
             catch (Exception e)
             {

@@ -73,20 +73,20 @@ namespace ZenlaDor.ViewModels
                 // Assigned before the request so the list is bound and empty, never null, even if
                 // loading fails.
                 NoticesData = new ObservableCollection<NoticeModel>();
-                var apiCopoData = await miratixApiClient.Get("/avisos");
+                var response = await miratixApiClient.Get("/avisos");
                 // The response must be a JSON array; an object or invalid JSON makes this cast
                 // throw, and the user sees the retry message.
-                JArray arrayCopObjeResult = (JArray)JsonConvert.DeserializeObject(apiCopoData);
-                foreach (JToken tokenObjeResult in arrayCopObjeResult)
+                JArray notices = (JArray)JsonConvert.DeserializeObject(response);
+                foreach (JToken item in notices)
                 {
                     var noticemodel = new NoticeModel()
                     {
-                        Description = tokenObjeResult.Value<string>("content"),
-                        id = tokenObjeResult.Value<string>("id"),
-                         TitleNotice = tokenObjeResult.Value<string>("title"),
-                        ShortMessage = setLenghtTitle(tokenObjeResult.Value<string>("title")),
-                        Institution = tokenObjeResult.Value<string>("institution"),
-                        ImageNotice = AppCommonData.UrlMiratixApi + tokenObjeResult.Value<string>("image")
+                        Description = item.Value<string>("content"),
+                        id = item.Value<string>("id"),
+                         TitleNotice = item.Value<string>("title"),
+                        ShortMessage = setLenghtTitle(item.Value<string>("title")),
+                        Institution = item.Value<string>("institution"),
+                        ImageNotice = AppCommonData.UrlMiratixApi + item.Value<string>("image")
                     };
                  
                     NoticesData.Add(noticemodel);

@@ -71,7 +71,7 @@ namespace ZenlaDor.ViewModels
         /// </summary>
         async Task ExecuteUpdateUserCommad()
         {
-            var namesProvince = string.Empty;
+            var provinceId = string.Empty;
 
             // These are set before the try so that the finally block can restore them on every
             // path.
@@ -112,11 +112,11 @@ namespace ZenlaDor.ViewModels
                     }
 
                     //Obtenemos el id de la entidad
-                    namesProvince = provinceJarray[0].Value<string>("id");
+                    provinceId = provinceJarray[0].Value<string>("id");
 
 
                     //Serializamos el objeto
-                    var province = new { user = new { province_id = namesProvince } };
+                    var province = new { user = new { province_id = provinceId } };
                     // The request body looks like {"user":{"province_id":"12"}}, with the id sent
                     // as a string.
                     var provinceString = JsonConvert.SerializeObject(province);
@@ -146,13 +146,13 @@ namespace ZenlaDor.ViewModels
                             id = Convert.ToString(userInfoModelData.id),
                             name = userInfoModelData.name,
                             email = userInfoModelData.email,
-                            province_id = namesProvince,
+                            province_id = provinceId,
                             device = AppCommonData.device_id,
                         }
 
                     });
                     //guardamos el  id de la provincia elegida
-                    AppCommonData.id_province_user = Convert.ToInt32(namesProvince);
+                    AppCommonData.id_province_user = Convert.ToInt32(provinceId);
 
                     // The return stops anonymous users from reaching the social-login path below.
                     await navigationServices.NavigationBack();
@@ -182,11 +182,11 @@ namespace ZenlaDor.ViewModels
                 }
 
                 //Obtenemos el id de la entidad
-                namesProvince = provinceJarrayOtrherUser[0].Value<string>("id");
+                provinceId = provinceJarrayOtrherUser[0].Value<string>("id");
 
 
                 //Serializamos el objeto
-                var province2 = new { user = new { province_id = namesProvince } };
+                var province2 = new { user = new { province_id = provinceId } };
                 var provinceString2 = JsonConvert.SerializeObject(province2);
 
                 //Actualizamos la entidad seleccionada por meido del ID del usuario.
@@ -216,14 +216,14 @@ namespace ZenlaDor.ViewModels
                             id = Convert.ToString(userInfoModelData2.id),
                             name = userInfoModelData2.name,
                             email = userInfoModelData2.email,
-                            province_id = namesProvince,
+                            province_id = provinceId,
                             device = AppCommonData.device_id,
                             avatar_url = userInfoModelData2.avatar_url
                         }
 
                     });
                     //guardamos el nuevo id de la provincia
-                    AppCommonData.id_province_user = Convert.ToInt32(namesProvince);
+                    AppCommonData.id_province_user = Convert.ToInt32(provinceId);
                     // Convert.ToInt32 above throws on a non-numeric id. In that case the cache has
                     // already been written but navigation does not happen.
                     await navigationServices.NavigationBack();
@@ -238,7 +238,7 @@ namespace ZenlaDor.ViewModels
                             id = Convert.ToString(userInfoModelData2.id),
                             name = userInfoModelData2.name,
                             email = userInfoModelData2.email,
-                            province_id = namesProvince,
+                            province_id = provinceId,
                             device = AppCommonData.device_id,
                             avatar_url = userInfoModelData2.avatar_url
                         }
@@ -246,7 +246,7 @@ namespace ZenlaDor.ViewModels
                     });
 
                     //guardamos en local el nuevo id de provincia
-                    AppCommonData.id_province_user = Convert.ToInt32(namesProvince);
+                    AppCommonData.id_province_user = Convert.ToInt32(provinceId);
                     await navigationServices.NavigationBack();
                 }
                 if (IsGoogleUser == true)
@@ -259,14 +259,14 @@ namespace ZenlaDor.ViewModels
                             id = Convert.ToString(userInfoModelData2.id),
                             name = userInfoModelData2.name,
                             email = userInfoModelData2.email,
-                            province_id = namesProvince,
+                            province_id = provinceId,
                             device = AppCommonData.device_id,
                             avatar_url = userInfoModelData2.avatar_url
                         }
 
                     });
                     //guardamos en local el nuevo id de provpoincia
-                    AppCommonData.id_province_user = Convert.ToInt32(namesProvince);
+                    AppCommonData.id_province_user = Convert.ToInt32(provinceId);
                     await navigationServices.NavigationBack();
 
                 }

@@ -182,15 +182,15 @@ namespace ZenlaDor.ViewModels
                     ItemsWeather.Add(item);
                 }
 
-                var listWeather = await miratixApiClient.GetWeatherByProvince(AppCommonData.id_province_user);
+                var weather = await miratixApiClient.GetWeatherByProvince(AppCommonData.id_province_user);
 
-                if (listWeather != null)
+                if (weather != null)
                 {
-                    Humid = listWeather.humi;
-                    var temp = Convert.ToDouble(listWeather.tempi.Trim(), CultureInfo.InvariantCulture);
+                    Humid = weather.humi;
+                    var temp = Convert.ToDouble(weather.tempi.Trim(), CultureInfo.InvariantCulture);
                     Temperatura = (Math.Round(temp, 0)).ToString();
-                    NameProvince = listWeather.province.Name;
-                    Description = listWeather.description;
+                    NameProvince = weather.province.Name;
+                    Description = weather.description;
                     var date = DateTime.Now.Date.ToString("dddd dd MMMM  yyyy", new CultureInfo("es-ES"));
 
                     if (!String.IsNullOrWhiteSpace(date))

@@ -96,11 +96,11 @@ namespace ZenlaDor.Views
 
                 var dataContent = await nextData.Content.ReadAsStringAsync();
 
-                var data2 = JsonConvert.DeserializeObject<List<AlberguesModel>>(dataContent);
+                var responseItems = JsonConvert.DeserializeObject<List<AlberguesModel>>(dataContent);
 
                 if (alberguesPageViewModel.IsLoadingIncrementally)
                 {
-                    foreach (var item in data2)
+                    foreach (var item in responseItems)
                     {
                         alberguesPageViewModel.AlberguesItems.Add(item);
                     }
@@ -114,12 +114,12 @@ namespace ZenlaDor.Views
 
                    // No Link header or no next entry: the last page is in.
                    alberguesPageViewModel.NextPage = null;
-                   var headerlK = nextData.Headers.GetValues("Link").ElementAt(0);
+                   var links = nextData.Headers.GetValues("Link").ElementAt(0);
 
 
                    // The Link header holds comma-separated entries. With the angle-bracket openers
                    // removed, each entry starts with its URL.
-                   var arr = headerlK.Replace("<", "").Split(',');
+                   var arr = links.Replace("<", "").Split(',');
 
                     foreach (var item in arr)
                     {

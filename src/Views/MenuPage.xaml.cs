@@ -39,14 +39,14 @@ namespace ZenlaDor.Views {
 						? UserFb.user.avatar_url
 						: "profile_generic.png";
 				} else if (isTwiter) {
-					Anonimus UserFb = await BlobCache.Secure.GetObject<Anonimus> ("UserAuthTwiter");
-					CachedImageProfile.Source = !string.IsNullOrEmpty (UserFb.user.avatar_url)
-						? UserFb.user.avatar_url
+					Anonimus UserTwiter = await BlobCache.Secure.GetObject<Anonimus> ("UserAuthTwiter");
+					CachedImageProfile.Source = !string.IsNullOrEmpty (UserTwiter.user.avatar_url)
+						? UserTwiter.user.avatar_url
 						: "profile_generic.png";
 				} else if (isGoogle) {
-					Anonimus UserFb = await BlobCache.Secure.GetObject<Anonimus> ("UserAuthGoogle");
-					CachedImageProfile.Source = !string.IsNullOrEmpty (UserFb.user.avatar_url)
-						? UserFb.user.avatar_url
+					Anonimus UserGoogle = await BlobCache.Secure.GetObject<Anonimus> ("UserAuthGoogle");
+					CachedImageProfile.Source = !string.IsNullOrEmpty (UserGoogle.user.avatar_url)
+						? UserGoogle.user.avatar_url
 						: "profile_generic.png";
 				} else {
 					CachedImageProfile.Source = "profile_generic.png";
