@@ -421,7 +421,7 @@ namespace ZenlaDor.ViewModels
                     if (deviceUserFromApi != AppCommonData.device_id)
                     {
 
-                        string passworduserstop = JsonConvert.SerializeObject(new
+                        string devicedata = JsonConvert.SerializeObject(new
                         {
                             Email_Profile = AppCommonData.device_id,
                         });

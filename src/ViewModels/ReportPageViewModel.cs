@@ -129,10 +129,10 @@ namespace ZenlaDor.ViewModels
             var locating = false;
             try
             {
-                var userToken = JsonConvert.SerializeObject(new { email = AppCommonData.email_user });
+                var bodyJson = JsonConvert.SerializeObject(new { email = AppCommonData.email_user });
                 // The user id is looked up by email before anything else; the response is expected
                 // to be a JSON array whose first element carries "id".
-                var responseUserId = await miratixApiClient.PostFormEspecial("/users/by_email", userToken);
+                var responseUserId = await miratixApiClient.PostFormEspecial("/users/by_email", bodyJson);
                 JArray result = (JArray)JsonConvert.DeserializeObject(responseUserId);
 
                 var locator = CrossGeolocator.Current;
@@ -185,8 +185,8 @@ namespace ZenlaDor.ViewModels
             // lookup or report post is not repeated, the user is told instead.
             catch (Exception es) when (locating)
             {
-                var userToken = JsonConvert.SerializeObject(new { email = AppCommonData.email_user });
-                var responseUserId = await miratixApiClient.PostFormEspecial("/users/by_email", userToken);
+                var bodyJson = JsonConvert.SerializeObject(new { email = AppCommonData.email_user });
+                var responseUserId = await miratixApiClient.PostFormEspecial("/users/by_email", bodyJson);
                 JArray result = (JArray)JsonConvert.DeserializeObject(responseUserId);
 
 

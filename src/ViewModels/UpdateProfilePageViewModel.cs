@@ -161,10 +161,10 @@ namespace ZenlaDor.ViewModels
 
 
                 ///Si no es anonimo actualizamos el id de la provincia
-                var email = JsonConvert.SerializeObject(new { email = AppCommonData.email_user });
+                var bodyJson = JsonConvert.SerializeObject(new { email = AppCommonData.email_user });
                 // The email is sent as {"email":"..."}. The user id used by the PUT below is read
                 // from the first element of the array that comes back.
-                var responseUserObjectData = await miratixApiClient.PostFormEspecial("/users/by_email", email);
+                var responseUserObjectData = await miratixApiClient.PostFormEspecial("/users/by_email", bodyJson);
 
                 var responseData = (JArray)JsonConvert.DeserializeObject(responseUserObjectData);
 
